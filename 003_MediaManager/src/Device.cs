@@ -1,0 +1,9 @@
+namespace MediaManager
+{
+    /// <summary>
+    /// Type without members.
+    /// </summary>
+    public class Device
+    {
+    }
+}
