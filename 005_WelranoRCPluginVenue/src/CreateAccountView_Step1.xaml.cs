@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 
-using UTrace;
+using static Framework.UTrace;
 
 using PelvaNia.Framework;
 

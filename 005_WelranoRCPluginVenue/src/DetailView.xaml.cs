@@ -21,7 +21,7 @@ namespace Welrano.RCPlugin.Venue
     using System.Windows.Media.Imaging;
     using System.Windows.Threading;
     using SettingsAndPrefs;
-    using UTrace;
+    using static Framework.UTrace;
     using Valletra.Venue.AuthenticationService;
     using Welrano.RCPlugin.Venue.CNBrowseAPI;
     using ixvevo.BRANEREX.UI.Controls;

@@ -16,7 +16,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.Windows.Controls;
 
-using UTrace;
+using static Framework.UTrace;
 using SettingsAndPrefs;
 using PelvaNia.Framework;
 using Welrano.RCPlugin.Venue.CNBrowseAPI;

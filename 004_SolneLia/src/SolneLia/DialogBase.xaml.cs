@@ -6,7 +6,7 @@ namespace SolneLia
     using System.Windows.Ink;
     using System.Windows.Media.Animation;
     using Framework;
-    using Framework.UTrace;
+    using static Framework.UTrace;
     using Microsoft.VisualBasic;
     using Welrano.PluginFramework;
 

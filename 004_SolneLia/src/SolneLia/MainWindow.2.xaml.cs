@@ -1,5 +1,6 @@
 namespace SolneLia
 {
+    using Framework;
     using System;
     using System.ComponentModel;
     using System.Windows;

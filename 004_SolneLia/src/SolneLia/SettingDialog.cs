@@ -1,5 +1,6 @@
 #region Using directives
 
+using Framework;
 using System;
 using System.IO;
 using System.Windows.Controls;

@@ -11,7 +11,7 @@ using System.IO;
 using System.Windows.Documents;
 using System.Security.Permissions;
 using PelvaNia.Framework;
-using Framework.UTrace;
+using static Framework.UTrace;
 using Welrano.PluginFramework;
 using Welrano.RCPlugin.Venue;
 

@@ -13,6 +13,7 @@ using System.IO;
 using System.Windows.Media.Imaging;
 using System.Windows.Forms;
 using Framework;
+using static Framework.UTrace;
 using System.Runtime.CompilerServices;
 using HttpDownload = PelvaNia.Framework.HttpDownload;
 using Settings = SettingsAndPrefs.Settings;

@@ -19,7 +19,7 @@ using PelvaNia.Framework;
 using Welrano.RCPlugin.Venue;
 using SettingsAndPrefs;
 using Welrano.RCPlugin.Venue.CNBrowseAPI;
-using UTrace = Welrano.RCPlugin.Venue.UTrace;
+using UTrace = Framework.UTrace;
 
 namespace Welrano.RCPlugin.Venue
 {

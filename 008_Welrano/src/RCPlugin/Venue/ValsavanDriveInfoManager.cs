@@ -1,3 +1,4 @@
+using Framework;
 using System;
 using System.Collections.ObjectModel;
 using System.IO;

@@ -1,3 +1,4 @@
+using Framework;
 using System;
 using System.Collections.Generic;
 using System.Web;
@@ -15,7 +16,6 @@ using System.Xml.XPath;
 using WinForms = System.Windows.Forms;
 using AxWMPLib;
 
-using Welrano.RCPlugin.Framework;
 using PelvaNia.Framework;
 using MediaManager;
 using System.ComponentModel;

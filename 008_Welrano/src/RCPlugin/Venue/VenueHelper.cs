@@ -1,3 +1,4 @@
+using Framework;
 using System;
 using System.IO;
 using System.Net.NetworkInformation;
@@ -12,7 +13,6 @@ using System.Xml.XPath;
 
 using System.Windows.Controls;
 
-using Welrano.RCPlugin.Framework;
 using Welrano.RCPlugin.Movie;
 using PelvaNia.Framework;
 using PlayMovie.Interop;

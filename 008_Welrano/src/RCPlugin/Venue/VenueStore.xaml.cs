@@ -11,7 +11,7 @@ namespace Welrano.RCPlugin.Venue
     using System.IO;
     using PelvaNia.Framework;
     using PelvaNia.Widgets;
-    using UTrace = Welrano.Framework.UTrace;
+    using UTrace = Framework.UTrace;
     using System.Runtime.InteropServices;
     using System.Security.Permissions;
     using System.Windows.Forms;

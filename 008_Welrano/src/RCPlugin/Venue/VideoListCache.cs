@@ -14,6 +14,7 @@ using Valletra.Venue.CNDownloadAPI;
 using System.Threading;
 using System.Windows.Forms;
 using Framework;
+using static Framework.UTrace;
 using System.Runtime.CompilerServices;
 using HttpDownload = PelvaNia.Framework.HttpDownload;
 using Settings = SettingsAndPrefs.Settings;

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using VenuePluginFramework;
 using WMPLib;
 using AxWMPLib;
-using UTrace;
+using static Framework.UTrace;
 using System.Windows;
 using Welrano.RCPlugin.Venue;
 using Welrano.RCPlugin.Venue.Properties;

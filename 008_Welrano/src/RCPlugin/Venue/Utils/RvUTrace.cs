@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Security;
 
-using UTrace;
+using UTrace = Framework;
 using SettingsAndPrefs;
 
 namespace Welrano.RCPlugin.Venue.Utils
