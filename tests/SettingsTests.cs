@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using Microsoft.Win32;
+using SettingsAndPrefs;
+using Xunit;
+
+namespace RNow.Tests
+{
+    public class SettingsTests
+    {
+        [Fact]
+        public void PreferencesSaveReachesTheLibraryRegistryValueAndRestores()
+        {
+            bool? raised = null;
+            Settings.Registry.ChangedShowOnlyRentalDelegate handler = delegate(bool on) { raised = on; };
+            Settings.Registry.ChangedShowOnlyRental += handler;
+            try
+            {
+                Preferences preferences = Preferences.CurrentPreferences;
+                preferences.DownloadMode = EnumDownloadMode.Immediate;
+                preferences.ShowOnlyRental = true;
+                preferences.Save();
+
+                Assert.True(raised);
+                Assert.Equal(1, Settings.Registry.ShowOnlyRental);
+                Preferences reread = new Preferences();
+                reread.Restore();
+                Assert.Equal(EnumDownloadMode.Immediate, reread.DownloadMode);
+                Assert.True(reread.ShowOnlyRental);
+            }
+            finally
+            {
+                Settings.Registry.ChangedShowOnlyRental -= handler;
+                Preferences.CurrentPreferences.ShowOnlyRental = false;
+                Preferences.CurrentPreferences.DownloadMode = EnumDownloadMode.Ask;
+                Preferences.CurrentPreferences.Save();
+            }
+        }
+
+        [Fact]
+        public void CorruptPreferencesFileKeepsDefaults()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Preferences.FilePath));
+            File.WriteAllText(Preferences.FilePath, "<Preferences><DownloadMode>");
+            Preferences preferences = new Preferences();
+            preferences.Restore();
+            Assert.Equal(EnumDownloadMode.Ask, preferences.DownloadMode);
+            File.Delete(Preferences.FilePath);
+        }
+
+        [Fact]
+        public void MediaManagerSettingsPersistOnlyOnSave()
+        {
+            string key = Settings.RegistryKeyPath + @"\MediaManager";
+            bool original = MediaManagerSettings.DeleteExpiredRentals;
+            MediaManagerSettings.DeleteExpiredRentals = !original;
+            Assert.Equal(original ? 1 : 0, Convert.ToInt32(RegTool.GetRegistryValue(RegistryHive.CurrentUser, key, "DeleteExpiredRentals")));
+            MediaManagerSettings.Save();
+            Assert.Equal(original ? 0 : 1, Convert.ToInt32(RegTool.GetRegistryValue(RegistryHive.CurrentUser, key, "DeleteExpiredRentals")));
+            MediaManagerSettings.DeleteExpiredRentals = original;
+            MediaManagerSettings.Save();
+        }
+
+        [Fact]
+        public void TracerWritesTheLogAndSurvivesABadFormat()
+        {
+            Framework.UTrace.TraceOut.Error("{0} {1}", "one argument only");
+            Framework.UTrace.TraceOut.Info("trace {0}", "line-" + Guid.NewGuid());
+            Assert.Contains("line-", File.ReadAllText(Framework.UTrace.TraceOut.LogFile));
+        }
+    }
+}
