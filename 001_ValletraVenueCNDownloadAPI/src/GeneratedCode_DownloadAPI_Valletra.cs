@@ -279,13 +279,15 @@ namespace Valletra.Venue.CNDownloadAPI {
         
         private string expiredateField;
         
+        private string browseexpiredateField;
+        
         /// <remarks/>
         public string browseexpiredate {
             get {
-                return this.expiredate;
+                return this.browseexpiredateField;
             }
             set {
-                this.expiredate = value;
+                this.browseexpiredateField = value;
             }
         }
         

@@ -137,9 +137,8 @@ namespace MediaManager
 
             var contents = new List<Content>();
             // Each child of ContentLib/Content is one entry named "f" plus its content id. A file
-            // that failed to load leaves an empty document, and SelectSingleNode then returns
-            // null.
-            XmlNodeList nodes = rootElement.SelectSingleNode("ContentLib/Content").ChildNodes;
+            // that failed to load leaves an empty document, which gives an empty library.
+            XmlNodeList nodes = rootElement.SelectNodes("ContentLib/Content/*");
             for (int i = 0; i < nodes.Count; i++)
             {
                 var c = new Content();
@@ -511,9 +510,8 @@ namespace MediaManager
             {
             }
 
-            // A file that failed to parse leaves an empty document, and SelectSingleNode then
-            // returns null.
-            XmlNodeList nodes = rootElement.SelectSingleNode("title/metadata").ChildNodes;
+            // A file that failed to parse leaves an empty document, which gives no metadata.
+            XmlNodeList nodes = rootElement.SelectNodes("title/metadata/*");
             Metadata metadata = null;
             if (nodes.Count == 0)
                 return null;
@@ -566,7 +564,7 @@ namespace MediaManager
                 }
             }
 
-            nodes = rootElement.SelectSingleNode("title/files").ChildNodes;
+            nodes = rootElement.SelectNodes("title/files/*");
             if (nodes != null && nodes.Count > 0)
             {
                 var imageFiles = new List<Metadata.ImgFile>();
@@ -584,7 +582,7 @@ namespace MediaManager
             }
 
             // Only the first child of "titlerules" is read, as the expiry date.
-            nodes = rootElement.SelectSingleNode("title/titlerules").ChildNodes;
+            nodes = rootElement.SelectNodes("title/titlerules/*");
             if (nodes != null && nodes.Count > 0)
             {
                 var titleRule = new Metadata.TitleRules();
@@ -707,8 +705,8 @@ namespace MediaManager
             {
                 if (p.PassId == passid)
                 {
-                    // Sku must be set on the pass, or this throws.
-                    strDateTime = p.Sku.Downloaded.ToString();
+                    // A pass without a SKU gives no date (MaxValue).
+                    strDateTime = p.Sku != null ? p.Sku.Downloaded.ToString() : "";
                     break;
                 }
             }

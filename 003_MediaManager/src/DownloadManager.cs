@@ -79,11 +79,12 @@ namespace MediaManager
             //2. Load all contents
             DownloadItem item;
             long tmp_fileSize, tmp_totalSize;
+            if (ContentManager.AllContent == null) return;
             foreach (Content pc in ContentManager.AllContent)
             {
                 //2.1 if it is not a good media, do not add it to download queue
                 if (pc.PurchaseType == EPurchaseType.Rent && pc.PassExpire < DateTime.Now) continue;
-                if (pc.DLInfo != null && pc.DLInfo.Url != string.Empty)
+                if (pc.DLInfo != null && !string.IsNullOrEmpty(pc.DLInfo.Url))
                 {
                     item = new DownloadItem();
 

@@ -116,8 +116,8 @@ namespace MediaManager
 
             //2. 현재 아이템 다운로드를 시작
             Framework.UTrace.TraceOut.Info("Download object created.");
-            // The downloader is created and subscribed here; nothing on this side starts its
-            // transfer.
+            // The downloader is created and subscribed here; it starts its transfer once both
+            // handlers are attached.
             mDownloader = new Downloader(item);
             mDownloader.DownloadUpdate += new DownloadUpdateEventHandler(mDownloader_DownloadUpdate);
             mDownloader.MessageUpdate += new MessageUpdateEventHandler(mDownloader_MessageUpdate);

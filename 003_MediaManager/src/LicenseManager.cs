@@ -40,13 +40,12 @@ namespace MediaManager
             {
                 Framework.UTrace.TraceOut.Critical("trying to get license for: {0}", content.FileName);
                 Pass pass = ContentManager.GetPassByContentId(contentid);
-                // Assumes the content has a pass with a SKU; a missing one throws here.
-                ret = LicenseManagerWrapper.RN_GetLicense(pass.Sku.LicenseUrl, content.FileName, (int)content.AssertType);
+                // Without a pass and SKU there is no licence URL, so no licence.
+                if (pass != null && pass.Sku != null)
+                {
+                    ret = LicenseManagerWrapper.RN_GetLicense(pass.Sku.LicenseUrl, content.FileName, (int)content.AssertType);
+                }
                 Framework.UTrace.TraceOut.Critical("get license end, result: {0}", ret);
-
-                // This return comes before RN_Uninit, so a successful lookup leaves the native
-                // session open.
-                return ret == 1;
             }
 
             LicenseManagerWrapper.RN_Uninit();

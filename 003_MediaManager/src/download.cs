@@ -9,7 +9,8 @@ namespace MediaManager
     {
         None = 0,
         AddOrUpdate = 1,
-        Remove = 2
+        Remove = 2,
+        UPDATE_ADDED = AddOrUpdate
     }
 
     /// <summary>
@@ -30,7 +31,12 @@ namespace MediaManager
         PROGRESS_UPDATE = 34,
         TARGETFILESIZE_RETRIEVED = 35,
         STARTED = 36,
-        STOPPPING = 37
+        STOPPPING = 37,
+        // Names the other parts use; the last four are states of their own.
+        PAUSING = PAUSED, Downloaded = COMPLETE, Downloading = DOWNLOADING, Stop = STOPPED,
+        DLD_INPROGRESS = DOWNLOADING, DLD_COMPLETE = COMPLETE, DLD_PAUSED = PAUSED, DLD_ENQUEUED = PENDING,
+        DLD_DELETED = CANCELLED_BY_USER_REQUEST, DLD_INVALIDSOMETHING = UNKNOWN_STATE, Queued = PENDING, Complete = COMPLETE,
+        DLD_NONE = 38, DLD_BLOCKED = 39, Error = 40, Waiting = 41
     };
 
     /// <summary>
@@ -51,7 +57,9 @@ namespace MediaManager
         /// <summary>
         /// 便携设备
         /// </summary>
-        Portable = 8
+        Portable = 8,
+        DEV_MC_HELIOS = Premium,
+        DEV_MC_MELIOS = Portable
     }
 
     public enum EListType
@@ -136,6 +144,12 @@ namespace MediaManager
         /// <summary>
         /// 同步完成
         /// </summary>
-        SyncComplete = 14
+        SyncComplete = 14,
+        // Names the other parts use; from NotOnThisLaptop on they are states of their own.
+        ES_NOTHING = None, Downloading = PremiumDownloading, DownloadQueued = PremiumDownloadPending,
+        DownloadPaused = PremiumDownloadPaused, Complete = PremiumDownloadComplete, DownloadError = PremiumDownloadError,
+        PortableDownloadQueued = PortableDownloadPending, PortableComplete = PortableDownloadComplete,
+        NotOnThisLaptop = 15, DownloadingLicense, DownloadingContent, SyncPaused, ContactingPlayer,
+        DownloadWaiting, PortableDownloadWaiting, Locked, UpdatingMetaData
     };
 }

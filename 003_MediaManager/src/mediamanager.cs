@@ -6,7 +6,10 @@ namespace MediaManager
     {
         Invalid = 0, //无效
         Rent = 1, //租赁
-        Buy = 2 //版权
+        Buy = 2, //版权
+        PURCHASE_RENT = Rent,
+        Rental = Rent,
+        Purchase = Buy
     };
 
 

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Threading;
 using Valletra.Venue.CNDownloadAPI;
 using Valletra.Venue;
-using Valletra.Venue.APIUtils;
 using PelvaNia.Framework;
 using Welrano.PluginFramework;
 using Welrano.RCPlugin.Venue.CNBrowseAPI;
@@ -213,7 +212,7 @@ namespace Welrano.RCPlugin.Venue
         {
             if ((null != PurchaseData) && (null != PurchaseData.TitleListing))
             {
-                ThumbnailCache cache = new ThumbnailCache(PurchaseData.TitleListing);
+                ThumbnailCacheVenue cache = new ThumbnailCacheVenue(PurchaseData.TitleListing);
                 cache.SetThumbnail(thumbnail);
             }
         }

@@ -6,7 +6,7 @@
  * replies to older requests or to other callers are ignored. Suggestions come from
  * getRecommendedTitlesAsync and are topped up from a most-popular listing. Trailer clicks fetch a
  * URL for the store player, while rent and buy clicks pass a PurchaseData to
- * CinemaNowStore.PurchaseCmd.
+ * EvbeTecStore.PurchaseCmd.
  */
 namespace Welrano.RCPlugin.Venue
 {
@@ -22,8 +22,10 @@ namespace Welrano.RCPlugin.Venue
     using System.Windows.Threading;
     using SettingsAndPrefs;
     using static Framework.UTrace;
-    using Valletra.Venue.AuthenticationService;
+    using static Valletra.Venue.AuthenticationService;
     using Welrano.RCPlugin.Venue.CNBrowseAPI;
+    using Valletra.Venue.CNDownloadAPI;
+    using PelvaNia.Framework;
     using ixvevo.BRANEREX.UI.Controls;
 
     /// <summary>
@@ -133,8 +135,8 @@ namespace Welrano.RCPlugin.Venue
             DownloadAPI.getBonusAssetURLCompleted += new Valletra.Venue.CNDownloadAPI.getBonusAssetURLCompletedEventHandler(getBonusAssetURLCompleted);
             // These events belong to objects outside this page, so the handlers also see replies
             // to other callers' requests. Each handler filters them by its user-state token.
-            CinemaNowStore.BrowseAPI.getRecommendedTitlesCompleted += new CNBrowseAPI.getRecommendedTitlesCompletedEventHandler(getRecommendedTitlesCompleted);
-            CinemaNowStore.BrowseAPI.getTitlesByNavigationCompleted += new CNBrowseAPI.getTitlesByNavigationCompletedEventHandler(getTitlesByNavigationCompleted);
+            EvbeTecStore.BrowseAPI.getRecommendedTitlesCompleted += new CNBrowseAPI.getRecommendedTitlesCompletedEventHandler(getRecommendedTitlesCompleted);
+            EvbeTecStore.BrowseAPI.getTitlesByNavigationCompleted += new CNBrowseAPI.getTitlesByNavigationCompletedEventHandler(getTitlesByNavigationCompleted);
             //  Updates
             GetThumbnail();
             GetRecommendedMovieInfo();
@@ -148,8 +150,8 @@ namespace Welrano.RCPlugin.Venue
         private void page_Unloaded(object sender, RoutedEventArgs e)
         {
             DownloadAPI.getBonusAssetURLCompleted -= new Valletra.Venue.CNDownloadAPI.getBonusAssetURLCompletedEventHandler(getBonusAssetURLCompleted);
-            CinemaNowStore.BrowseAPI.getRecommendedTitlesCompleted -= new CNBrowseAPI.getRecommendedTitlesCompletedEventHandler(getRecommendedTitlesCompleted);
-            CinemaNowStore.BrowseAPI.getTitlesByNavigationCompleted -= new CNBrowseAPI.getTitlesByNavigationCompletedEventHandler(getTitlesByNavigationCompleted);
+            EvbeTecStore.BrowseAPI.getRecommendedTitlesCompleted -= new CNBrowseAPI.getRecommendedTitlesCompletedEventHandler(getRecommendedTitlesCompleted);
+            EvbeTecStore.BrowseAPI.getTitlesByNavigationCompleted -= new CNBrowseAPI.getTitlesByNavigationCompletedEventHandler(getTitlesByNavigationCompleted);
         }
 
 
@@ -188,7 +190,7 @@ namespace Welrano.RCPlugin.Venue
         /// <summary>
         /// Handles SelectCmd from a suggestion button, whose parameter is the bound TitleListing.
         /// The full record is fetched with a blocking web call, then SelectCmd is raised again with
-        /// the full record and CinemaNowStore.Instance as the target.
+        /// the full record and EvbeTecStore.Instance as the target.
         /// </summary>
         private void cmdSelect_Executed(object sender, ExecutedRoutedEventArgs e)
         {
@@ -197,11 +199,11 @@ namespace Welrano.RCPlugin.Venue
             {
                 try
                 {
-                    TitleListingResponse tListing = CinemaNowStore.BrowseAPI.getTitleListing(title.TitleID);
+                    TitleListingResponse tListing = EvbeTecStore.BrowseAPI.getTitleListing(title.TitleID);
                     // A non-zero ResponseCode is dropped with no message. Only thrown exceptions
                     // reach the error window.
                     if (tListing.ResponseCode == 0)
-                        CinemaNowStore.SelectCmd.Execute(tListing, CinemaNowStore.Instance);
+                        EvbeTecStore.SelectCmd.Execute(tListing, EvbeTecStore.Instance);
                 }
                 catch (Exception ex)
                 {
@@ -224,7 +226,7 @@ namespace Welrano.RCPlugin.Venue
         {
             if (MovieTitle != null)
             {
-                ThumbnailCache cache = new ThumbnailCache(MovieTitle);
+                ThumbnailCacheVenue cache = new ThumbnailCacheVenue(MovieTitle);
                 cache.SetThumbnail(thumbnail);
             }
         }
@@ -243,7 +245,7 @@ namespace Welrano.RCPlugin.Venue
                 {
                     // Only a throw while the call is being started lands here. Service failures
                     // arrive later in getRecommendedTitlesCompleted.
-                    CinemaNowStore.BrowseAPI.getRecommendedTitlesAsync(MovieTitle.TitleID, _recommendedUserState);
+                    EvbeTecStore.BrowseAPI.getRecommendedTitlesAsync(MovieTitle.TitleID, _recommendedUserState);
                 }
                 catch (Exception ex)
                 {
@@ -278,7 +280,7 @@ namespace Welrano.RCPlugin.Venue
                             // Asks for up to TITLES_TO_FETCH titles of any purchase type under a
                             // new token. getTitlesByNavigationCompleted then fills the remaining
                             // slots.
-                            CinemaNowStore.BrowseAPI.getTitlesByNavigationAsync(_GenreID_Movies_MostPopular, 1, TITLES_TO_FETCH, StreamAPIPurchaseType.any, _defaultTitlesUserState);
+                            EvbeTecStore.BrowseAPI.getTitlesByNavigationAsync(_GenreID_Movies_MostPopular, 1, TITLES_TO_FETCH, StreamAPIPurchaseType.any, _defaultTitlesUserState);
                         }
                     }
                 }
@@ -359,7 +361,7 @@ namespace Welrano.RCPlugin.Venue
                 // at the first.
                 foreach (BonusAsset bonus in MovieTitle.BonusAssets)
                 {
-                    if (bonus.BonusType == BonusType.Trailer)
+                    if (bonus.BonusType == BonusAssetType.Trailer)
                     {
                         _TrailerButton.Visibility = System.Windows.Visibility.Visible;
                         hasTrailerFormat = true;
@@ -567,7 +569,7 @@ namespace Welrano.RCPlugin.Venue
             {
                 foreach (BonusAsset bonus in MovieTitle.BonusAssets)
                 {
-                    if (bonus.BonusType == BonusType.Trailer)
+                    if (bonus.BonusType == BonusAssetType.Trailer)
                     {
                         _bonusAssetUserState = Guid.NewGuid();
                         ShowBusySpinner(true);
@@ -618,14 +620,14 @@ namespace Welrano.RCPlugin.Venue
 
         /// <summary>
         /// Rent and buy only package the current title and purchase type. The purchase flow itself
-        /// runs in CinemaNowStore.PurchaseCmd, with the store instance as the target.
+        /// runs in EvbeTecStore.PurchaseCmd, with the store instance as the target.
         /// </summary>
         private void RentButton_Click(object sender, RoutedEventArgs e)
         {
             PurchaseData purchaseData = new PurchaseData();
             purchaseData.TitleListing = MovieTitle;
             purchaseData.PurchaseType = StreamAPIPurchaseType.rent;
-            CinemaNowStore.PurchaseCmd.Execute(purchaseData, CinemaNowStore.Instance);
+            EvbeTecStore.PurchaseCmd.Execute(purchaseData, EvbeTecStore.Instance);
         }
 
         private void BuyButton_Click(object sender, RoutedEventArgs e)
@@ -633,11 +635,11 @@ namespace Welrano.RCPlugin.Venue
             PurchaseData purchaseData = new PurchaseData();
             purchaseData.TitleListing = MovieTitle;
             purchaseData.PurchaseType = StreamAPIPurchaseType.buy;
-            CinemaNowStore.PurchaseCmd.Execute(purchaseData, CinemaNowStore.Instance);
+            EvbeTecStore.PurchaseCmd.Execute(purchaseData, EvbeTecStore.Instance);
         }
 
         /// <summary>
-        /// On a zero ResponseCode the trailer plays through CinemaNowStore.Instance.PlayUrl with
+        /// On a zero ResponseCode the trailer plays through EvbeTecStore.Instance.PlayUrl with
         /// the title name. Otherwise, including a null Result, the no-trailer message is shown.
         /// </summary>
         private void getBonusAssetURLCompleted(object sender, Valletra.Venue.CNDownloadAPI.getBonusAssetURLCompletedEventArgs e)
@@ -650,7 +652,7 @@ namespace Welrano.RCPlugin.Venue
 
                     if (e.Result != null && e.Result.ResponseCode == 0)
                     {
-                        CinemaNowStore.Instance.PlayUrl(e.Result.URL, MovieTitle.TitleName);
+                        EvbeTecStore.Instance.PlayUrl(e.Result.URL, MovieTitle.TitleName);
                     }
                     else
                     {

@@ -17,7 +17,6 @@ using System.Timers;
 
 using System.Security.Cryptography.X509Certificates;
 
-using Valletra.Diagnostics.Tracing;
 using Valletra.WPF.Windows;
 using PelvaNia.Framework;
 
@@ -210,7 +209,7 @@ namespace Welrano.RCPlugin.Venue
             get;
             set;
         }
-        CNBrowseAPI.TitleListing _LoadingItem = new CNBrowseAPI.TitleListing();
+        CNDownloadAPI.TitleListing _LoadingItem = new CNDownloadAPI.TitleListing();
        
         protected bool _showRentalMoviesOnly
         {
@@ -234,8 +233,8 @@ namespace Welrano.RCPlugin.Venue
         //Caching for both general requests and search results.
 
         //the caches
-        List<CNBrowseAPI.TitleListing> _categoryResults = new List<CNBrowseAPI.TitleListing>();
-        List<CNBrowseAPI.TitleListing> _searchResults = new List<CNBrowseAPI.TitleListing>();
+        List<CNDownloadAPI.TitleListing> _categoryResults = new List<CNDownloadAPI.TitleListing>();
+        List<CNDownloadAPI.TitleListing> _searchResults = new List<CNDownloadAPI.TitleListing>();
 
         //member variables for tracking category results
         bool _categoryResultsAreLoaded = false;
@@ -273,12 +272,12 @@ namespace Welrano.RCPlugin.Venue
 
         internal class PullTitleInfo
         {
-            public List<CNBrowseAPI.TitleListing> TitleData;
+            public List<CNDownloadAPI.TitleListing> TitleData;
             public int CurrentItem;
             public int Passes = 1;
             public int CurrentPass = 1;
 
-            public PullTitleInfo(List<CNBrowseAPI.TitleListing> titleData, int passes)
+            public PullTitleInfo(List<CNDownloadAPI.TitleListing> titleData, int passes)
             {
                 TitleData = titleData;
                 Passes = passes;
@@ -462,7 +461,7 @@ namespace Welrano.RCPlugin.Venue
                     if (this.Carousel.Children == null || this.Carousel.Children.Count == 0)
                         return null;
 
-                    ThumbnailCache tCache = null;
+                    ThumbnailCacheVenue tCache = null;
                     //
                     // First, get a few thumbnails on either side of the currently selected item
                     //
@@ -480,7 +479,7 @@ namespace Welrano.RCPlugin.Venue
 
                         if (movieItem.Thumbnail == null)
                         {
-                            tCache = new ThumbnailCache(movieItem.TitleListing);
+                            tCache = new ThumbnailCacheVenue(movieItem.TitleListing);
                             if (tCache.LocalThumbnailIsReady())
                             {
                                 tCache.SetThumbnail(movieItem);
@@ -722,7 +721,7 @@ namespace Welrano.RCPlugin.Venue
                 }
             }
 
-            List<CNBrowseAPI.TitleListing> list;
+            List<CNDownloadAPI.TitleListing> list;
             list = ((args.SearchInitiated) ? _searchResults : _categoryResults);
 
             // The list is padded to the full title count with the shared loading placeholder.
@@ -1071,7 +1070,7 @@ namespace Welrano.RCPlugin.Venue
         /// <summary>
         /// The cached data is complete, so a single insert pass is enough.
         /// </summary>
-        void ReplaceCarouselData(List<CNBrowseAPI.TitleListing> titleData)
+        void ReplaceCarouselData(List<CNDownloadAPI.TitleListing> titleData)
         {
             SetTitleInfoVisibility(false);
             this.Carousel.Clear();
@@ -1089,9 +1088,9 @@ namespace Welrano.RCPlugin.Venue
             if (selectedMovieItem != null)
             {
                 // Only the first trailer asset is requested.
-                foreach (CNBrowseAPI.BonusAsset ba in selectedMovieItem.TitleListing.BonusAssets)
+                foreach (CNDownloadAPI.BonusAsset ba in selectedMovieItem.TitleListing.BonusAssets)
                 {
-                    if (ba.BonusType == CNBrowseAPI.BonusAssetType.trailer)
+                    if (ba.BonusType == CNDownloadAPI.BonusAssetType.Trailer)
                     {
                         _bonusAssetUserState = Guid.NewGuid();
                         ShowBusySpinner(true);
@@ -1180,7 +1179,7 @@ namespace Welrano.RCPlugin.Venue
             {
                 PurchaseData pd = new PurchaseData();
                 pd.TitleListing = selectedMovieItem.TitleListing;
-                pd.PurchaseType = CNBrowseAPI.StreamAPIPurchaseType.rent;
+                pd.PurchaseType = CNDownloadAPI.StreamAPIPurchaseType.rent;
                 EvbeTecStore.PurchaseCmd.Execute(pd, EvbeTecStore.Instance);
 
             }
@@ -1194,7 +1193,7 @@ namespace Welrano.RCPlugin.Venue
             {
                 PurchaseData pd = new PurchaseData();
                 pd.TitleListing = selectedMovieItem.TitleListing;
-                pd.PurchaseType = CNBrowseAPI.StreamAPIPurchaseType.buy;
+                pd.PurchaseType = CNDownloadAPI.StreamAPIPurchaseType.buy;
                 EvbeTecStore.PurchaseCmd.Execute(pd, EvbeTecStore.Instance);
 
             }
@@ -1365,9 +1364,9 @@ namespace Welrano.RCPlugin.Venue
 
                 if (selectedItem.TitleListing.BonusAssets != null)
                 {
-                    foreach (CNBrowseAPI.BonusAsset ba in selectedItem.TitleListing.BonusAssets)
+                    foreach (CNDownloadAPI.BonusAsset ba in selectedItem.TitleListing.BonusAssets)
                     {
-                        if (ba.BonusType == CNBrowseAPI.BonusAssetType.trailer)
+                        if (ba.BonusType == CNDownloadAPI.BonusAssetType.Trailer)
                         {
                             this._TrailerButton.Visibility = Visibility.Visible;
                             trailer = true;
@@ -1382,9 +1381,9 @@ namespace Welrano.RCPlugin.Venue
                 bool mobile = false;
                 if (selectedItem.TitleListing.AvailableProducts != null)
                 {
-                    foreach (CNBrowseAPI.ProductListing pl in selectedItem.TitleListing.AvailableProducts)
+                    foreach (CNDownloadAPI.ProductListing pl in selectedItem.TitleListing.AvailableProducts)
                     {
-                        if ( !bought && (pl.PurchaseType == CNBrowseAPI.StreamAPIPurchaseType.buy))
+                        if ( !bought && (pl.PurchaseType == CNDownloadAPI.StreamAPIPurchaseType.buy))
                         {
                             if (pl.Price > 0)
                             {
@@ -1398,7 +1397,7 @@ namespace Welrano.RCPlugin.Venue
 
                             bought = true;
                         }
-                        else if (!rented && (pl.PurchaseType == CNBrowseAPI.StreamAPIPurchaseType.rent))
+                        else if (!rented && (pl.PurchaseType == CNDownloadAPI.StreamAPIPurchaseType.rent))
                         {
                             if (pl.Price > 0)
                             {
@@ -1414,9 +1413,9 @@ namespace Welrano.RCPlugin.Venue
 
                         // The portable label shows if any product offers the portable profile,
                         // whether or not it is a buy or rent product.
-                        foreach (CNBrowseAPI.FileProfile fp in pl.AvailableAssets)
+                        foreach (CNDownloadAPI.FileProfile fp in pl.AvailableAssets)
                         {
-                            if (fp == CNBrowseAPI.FileProfile.PORTABLE)
+                            if (fp == CNDownloadAPI.FileProfile.PORTABLE)
                             {
                                 mobile = true;
                                 break;
@@ -1531,11 +1530,11 @@ namespace Welrano.RCPlugin.Venue
             // ignores the rental-only setting.
             if (this.ToString().EndsWith("TVLibraryView"))
             {
-                EvbeTecStore.BrowseAPI.getTitlesByNavigationAsync((int)genreID, pageNumber, _ItemsPerRequest, CNBrowseAPI.StreamAPIPurchaseType.any, _categoryUserState);
+                EvbeTecStore.BrowseAPI.getTitlesByNavigationAsync((int)genreID, pageNumber, _ItemsPerRequest, CNDownloadAPI.StreamAPIPurchaseType.any, _categoryUserState);
             }
             else
             {
-                EvbeTecStore.BrowseAPI.getTitlesByNavigationAsync((int)genreID, pageNumber, _ItemsPerRequest, _showRentalMoviesOnly ? CNBrowseAPI.StreamAPIPurchaseType.rent : CNBrowseAPI.StreamAPIPurchaseType.any, _categoryUserState);
+                EvbeTecStore.BrowseAPI.getTitlesByNavigationAsync((int)genreID, pageNumber, _ItemsPerRequest, _showRentalMoviesOnly ? CNDownloadAPI.StreamAPIPurchaseType.rent : CNDownloadAPI.StreamAPIPurchaseType.any, _categoryUserState);
             }
 
 
@@ -1916,7 +1915,7 @@ namespace Welrano.RCPlugin.Venue
                                             {
                                                 Carousel.InsertItem(fi);// the carousel itself should know how many item put into the carousel.
 
-                                                ThumbnailCache tCache = new ThumbnailCache(fi.TitleListing);
+                                                ThumbnailCacheVenue tCache = new ThumbnailCacheVenue(fi.TitleListing);
                                                 // Only the first 11 items get thumbnails on insert;
                                                 // the rest are loaded by the thumbnail worker as the
                                                 // user scrolls near them.
@@ -1978,7 +1977,7 @@ namespace Welrano.RCPlugin.Venue
                                                         SetActionBarSettings(Carousel.SelectedItem as MovieItem);
                                                     }
 
-                                                    ThumbnailCache tCache = new ThumbnailCache(lt.TitleListing);
+                                                    ThumbnailCacheVenue tCache = new ThumbnailCacheVenue(lt.TitleListing);
                                                     // Thumbnails load only within 10 items either side
                                                     // of the current position; this matches the window
                                                     // the thumbnail worker keeps.

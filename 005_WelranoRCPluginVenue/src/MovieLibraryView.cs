@@ -4,8 +4,8 @@ using System.Windows.Media.Animation;
 using System.Collections.Generic;
 using Microsoft.Win32;
 using Welrano.RCPlugin.Venue.CNBrowseAPI;
+using Valletra.Venue.CNDownloadAPI;
 using System.Windows;
-using PelvaNia.Controls;
 using PelvaNia.Framework;
 using System.Linq;
 
@@ -89,7 +89,7 @@ namespace Welrano.RCPlugin.Venue
                     // Thrown only to reach the catch below, which returns an empty list.
                     throw new Exception("The remote name");
                 }
-                GenreRequest genres = CinemaNowStore.BrowseAPI.getNavigation();
+                GenreRequest genres = EvbeTecStore.BrowseAPI.getNavigation();
 
                 foreach (Genre genre in genres.Genres)
                 {
@@ -144,7 +144,7 @@ namespace Welrano.RCPlugin.Venue
 		                // A fresh token per request so a reply to an older detail request can be
 		                // told apart.
 		                _detailState = Guid.NewGuid();
-		                CinemaNowStore.BrowseAPI.getTitleListingAsync(item.TitleListing.TitleID, _detailState);
+		                EvbeTecStore.BrowseAPI.getTitleListingAsync(item.TitleListing.TitleID, _detailState);
 	                }
 	                catch (Exception e)
 	                {
@@ -161,7 +161,7 @@ namespace Welrano.RCPlugin.Venue
         protected override void GetTitlesBySearch(int pageNumber)
         {
             // Pages of 25; rent only when the setting is on, otherwise any purchase type.
-            CinemaNowStore.BrowseAPI.searchForTitleDetailAsync(_LastSearch, 25, pageNumber, _showRentalMoviesOnly ? Welrano.RCPlugin.Venue.CNBrowseAPI.StreamAPIPurchaseType.rent : Welrano.RCPlugin.Venue.CNBrowseAPI.StreamAPIPurchaseType.any, TitleTypeFilter.movies, _searchUserState);
+            EvbeTecStore.BrowseAPI.searchForTitleDetailAsync(_LastSearch, 25, pageNumber, _showRentalMoviesOnly ? Valletra.Venue.CNDownloadAPI.StreamAPIPurchaseType.rent : Valletra.Venue.CNDownloadAPI.StreamAPIPurchaseType.any, TitleTypeFilter.movies, _searchUserState);
         }
 
     }

@@ -5,7 +5,7 @@ namespace Welrano.RCPlugin.Venue
     /// </summary>
     public class PurchaseData
     {
-        public Welrano.RCPlugin.Venue.CNBrowseAPI.TitleListing TitleListing { get; set; }
-        public Welrano.RCPlugin.Venue.CNBrowseAPI.StreamAPIPurchaseType PurchaseType { get; set; }
+        public Valletra.Venue.CNDownloadAPI.TitleListing TitleListing { get; set; }
+        public Valletra.Venue.CNDownloadAPI.StreamAPIPurchaseType PurchaseType { get; set; }
     }
 }

@@ -9,7 +9,9 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 
 using Welrano.RCPlugin.Venue.CNBrowseAPI;
-using Valletra.Venue.AuthenticationService;
+using Valletra.Venue.CNDownloadAPI;
+using PelvaNia.Framework;
+using static Valletra.Venue.AuthenticationService;
 using CNDownloadAPI = Valletra.Venue.CNDownloadAPI;
 using SettingsAndPrefs;
 
@@ -162,7 +164,7 @@ namespace Welrano.RCPlugin.Venue
 		{
 			if (MovieTitle != null)
 			{
-                ThumbnailCache cache = new ThumbnailCache(MovieTitle);
+                ThumbnailCacheVenue cache = new ThumbnailCacheVenue(MovieTitle);
                 cache.SetThumbnail(thumbnail);
 			}
 		}
@@ -275,7 +277,7 @@ namespace Welrano.RCPlugin.Venue
 				// the first trailer asset.
 				foreach (BonusAsset bonus in MovieTitle.BonusAssets)
 				{
-					if (bonus.BonusType == BonusAssetTypeConstants.TRAILER)
+					if (bonus.BonusType == BonusAssetType.Trailer)
 					{
 						_TrailerButton.Visibility = Visibility.Visible;
                         foundTrailer = true;
@@ -408,7 +410,7 @@ namespace Welrano.RCPlugin.Venue
 			{
 				foreach (BonusAsset bonus in MovieTitle.BonusAssets)
 				{
-					if (bonus.BonusType == BonusAssetTypeConstants.TRAILER)
+					if (bonus.BonusType == BonusAssetType.Trailer)
 					{
                         _bonusAssetUserState = Guid.NewGuid();
 						ShowBusySpinner(true);

@@ -215,7 +215,7 @@ namespace TrayIcon
 			}
 
 			// Add the message to the message queue
-			m_strMsgQueue.Enqueue(strTempMsg);
+			lock(m_strMsgQueue) m_strMsgQueue.Enqueue(strTempMsg);
 		}
 
 		/// <summary>
@@ -255,7 +255,7 @@ namespace TrayIcon
 
 				// The text is set before the popup starts, so its first paint already draws the
 				// new message.
-				m_TaskbarNoticfier.m_strContentText = m_strMsgQueue.Dequeue();
+				lock(m_strMsgQueue) m_TaskbarNoticfier.m_strContentText = m_strMsgQueue.Dequeue();
 				m_TaskbarNoticfier.ShowTaskbarNoticfier();
 			}
 			return true;

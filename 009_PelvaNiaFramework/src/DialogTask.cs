@@ -58,6 +58,11 @@ namespace PelvaNia.Framework
         public event EventHandler Closed;
         #endregion
 
+        static DialogTask()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(DialogTask), new FrameworkPropertyMetadata(typeof(DialogTask)));
+        }
+
         public DialogTask()
         {
             this.Loaded += new RoutedEventHandler(DialogTask_Loaded);

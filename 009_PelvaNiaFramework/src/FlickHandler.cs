@@ -95,7 +95,7 @@ namespace PelvaNia.Framework
         /// <summary>
         /// Bit layout of the value: bits 0-4 hold the action code, bits 5-7 the direction, bits
         /// 8-15 the modifiers, and bits 16-31 the argument. For example, 0x00010123 gives argument
-        /// 1, direction 1, action 3 and the inking-surface flag.
+        /// 1, direction 1, action 3 and the control modifier.
         /// </summary>
         private void TranslateData(IntPtr data)
         {
@@ -115,23 +115,11 @@ namespace PelvaNia.Framework
 
                 Int32 Modifiers = (Int16)((nVal >> 8) & 0xFF);
 
-                // Bit 0 of the modifier byte marks the inking surface; bits 1-2 are skipped by the
-                // shift of 3 that follows.
-                this.OnInkingSurface = Convert.ToBoolean(Modifiers & 0x1);
+                // Bit 7 of the modifier byte marks the inking surface; bits 5-6 are reserved.
+                this.OnInkingSurface = Convert.ToBoolean(Modifiers & 0x80);
 
-                // After this shift, bits 3-7 give shift, win, altgr, menu and control in that
-                // order.
-                Modifiers >>= 3;
-
-                this.ShiftModifier = Convert.ToBoolean(Modifiers & 0x1);
-
-                Modifiers >>= 1;
-
-                this.WinModifier = Convert.ToBoolean(Modifiers & 0x1);
-
-                Modifiers >>= 1;
-
-                this.AltGRModifier = Convert.ToBoolean(Modifiers & 0x1);
+                // Bits 0-4 give control, menu, altgr, win and shift in that order.
+                this.ControlModifer = Convert.ToBoolean(Modifiers & 0x1);
 
                 Modifiers >>= 1;
 
@@ -139,7 +127,15 @@ namespace PelvaNia.Framework
 
                 Modifiers >>= 1;
 
-                this.ControlModifer = Convert.ToBoolean(Modifiers & 0x1);
+                this.AltGRModifier = Convert.ToBoolean(Modifiers & 0x1);
+
+                Modifiers >>= 1;
+
+                this.WinModifier = Convert.ToBoolean(Modifiers & 0x1);
+
+                Modifiers >>= 1;
+
+                this.ShiftModifier = Convert.ToBoolean(Modifiers & 0x1);
             }
         }
 

@@ -27,10 +27,8 @@ using System.Net;
 using System.Windows.Threading;
 using System.Reflection;
 using Valletra.WPF.Windows;
-using Valletra.WPF.Controls;
 
 using Welrano.PluginFramework;
-using Welrano.MetadataManager;
 using PelvaNia.Framework;
 
 using MediaManager;
@@ -39,7 +37,6 @@ using Framework;
 using SettingsAndPrefs;
 using System.Windows.Resources;
 using TrayIcon;
-using SolneLia.RcsPrefBasic;
 
 
 namespace SolneLia
@@ -47,7 +44,7 @@ namespace SolneLia
     /// <summary>
     /// Interaction logic for App.xaml
     /// </summary>
-    public class App : ApplicationBase, IReadOnlySettingsProvider, System.Windows.Markup.IComponentConnector
+    public partial class App : ApplicationBase, IReadOnlySettingsProvider, System.Windows.Markup.IComponentConnector
     {
         /// <summary>
         /// The constructor must run before ParseCommandLine: it sets activeTaskId from config
@@ -171,10 +168,6 @@ namespace SolneLia
         /// </summary>
         private PelvaNia.Framework.UpdateManager updateMgr = null;
 
-        /// <summary>
-        /// Guards InitializeComponent so app.xaml is loaded only once.
-        /// </summary>
-        private bool _contentLoaded;
 
 
         //UI Processing
@@ -368,7 +361,8 @@ namespace SolneLia
             {
                 StartApp();
             }
-            ExecuteCommandFromCommandLine();
+            else // on the first launch SelectTask runs them once the start task is shown
+                ExecuteCommandFromCommandLine();
         }
 
         /// <summary>
@@ -485,8 +479,7 @@ namespace SolneLia
 
             SplashWindow splash = null;
             // A normal launch must pass the standalone EULA check first; a declined EULA shuts the
-            // app down before any service starts.
-            if (!m_bQuickLaunch)
+            // app down before any service starts. -play (quick launch) passes it too; once accepted it shows nothing.
             {
                 UTrace.TraceOut.Info("Check EULA (standalone)...");
                 if (!(CheckEULAStandalone()))
@@ -621,7 +614,7 @@ namespace SolneLia
             Cursor oldCursor = Mouse.OverrideCursor;
             Mouse.OverrideCursor = Cursors.AppStarting;
 
-            PluginMgr.Current.SelectTask(task);
+            ShowVenueUI(MainWindow as MainWindow); // selects the task and keeps "LibraryTaskUI"
 
             // In command-line playback (view mode 1) the main window is hidden, so only the player
             // is visible.
@@ -633,6 +626,7 @@ namespace SolneLia
             }
 
             (MainWindow as MainWindow).ShowTaskUI();
+            ExecuteCommandFromCommandLine();
 
             Mouse.OverrideCursor = oldCursor;
         }
@@ -1212,33 +1206,5 @@ namespace SolneLia
             }.ShowDialog();
         }        
 
-#region 
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/RNow;component/app.xaml", System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-        
-        /// <summary>
-        /// Connect
-        /// </summary>
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            // No named elements are wired up here; the call only marks the content as loaded, so
-            // InitializeComponent will not load app.xaml again.
-            _contentLoaded = true;
-        }
-#endregion
     }
 }

@@ -37,8 +37,6 @@ namespace SolneLia
                 }
             }
             this.KeyDown += new System.Windows.Input.KeyEventHandler(_KeyDown);
-            _AcceptBtn.Click += new System.Windows.RoutedEventHandler(_AcceptBtn_Click);
-            _DontAcceptBtn.Click += new System.Windows.RoutedEventHandler(_DontAcceptBtn_Click);
             // Focus starts on Accept, so Enter or Space accepts without a click.
             _AcceptBtn.Focus();
         }

@@ -7,8 +7,6 @@ namespace SolneLia
     using System.Windows.Controls;
     using System.Windows.Media.Imaging;
     using PelvaNia.Framework;
-    using Welrano.ValletraDiscoveryFx.Authentication.States;
-    using Welrano.ValletraDiscoveryFx.Authentication;
     using System.IO;
     using System.Windows.Threading;
     using System.Runtime.Remoting.Messaging;

@@ -697,7 +697,7 @@ namespace SolneLia {
                 // default height and width is defined in setting, but window should restore height and width that was set by user last time he closed window b4.
                 // so in code behind, we initailize height and width with last recorded value
                 // otherwise, object always point to default width and height that was in mainwindow.xaml file.
-                if (!isTouchSmart)     //if TouchSmart,, no need to restore.automatically populate in full screen.
+                if (!isTouchSmart && Properties.Settings.Default.WindowPlacement.length != 0)     //if TouchSmart,, no need to restore.automatically populate in full screen. length 0: never saved
                 {
                     PersistWindowSettings_AppSettings.WINDOWPLACEMENT wp = Properties.Settings.Default.WindowPlacement;
                     // SetWindowPlacement requires length to be the structure size, so it is set

@@ -282,7 +282,7 @@ namespace SolneLia
 
         /// <summary>
         /// Requests a licence only for content that has none on this PC. It returns the number
-        /// newly obtained, and failed requests are not counted.
+        /// newly obtained, or -1 at the first refused request.
         /// </summary>
         private int AuthorizeMachine()
         {
@@ -297,6 +297,8 @@ namespace SolneLia
                     {
                         if (MediaManager.LicenseManager.GetLicense(content.ContentID))
                             ++iLicensesAuthorized;
+                        else
+                            return -1;
                     }
                }
            }
@@ -327,7 +329,7 @@ namespace SolneLia
                             
                             if (MediaManager.LicenseManager.DeleteLicense(pass.Sku.LicenseUrl, pass.PassId,
                                 MediaManagerSettings.AppGuid, Path.Combine(content.FilePath, content.FileName),
-                                content.AssertType, ref deleteLicensesStatus))
+                                content.AssertType, out deleteLicensesStatus))
                                 ++iLicensesRevoked;     
                         }
                     }

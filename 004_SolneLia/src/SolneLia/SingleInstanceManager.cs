@@ -3,14 +3,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
 
-using DialogBase = RCF.DialogBase;
 using SettingsAndPrefs;
-using PassiveCore;
-using RxCommonUI;
 using System.Xml.XPath;
-using Security;
-using StringR = GlobalResources.CommonStringResources;
-using Infrastructure;
 using Microsoft.VisualBasic.ApplicationServices;
 
 namespace SolneLia

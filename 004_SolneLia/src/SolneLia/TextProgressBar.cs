@@ -5,7 +5,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace SolneLia;
+namespace SolneLia {
 
 public class TextProgressBar : ProgressBar
 {
@@ -31,4 +31,5 @@ public class TextProgressBar : ProgressBar
         get => (string)GetValue(TextProperty);
         set => SetValue(TextProperty, value);
     }
+}
 }

@@ -17,9 +17,9 @@ namespace Welrano.RCPlugin.Venue.Properties {
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("https://media-store.example/api/RealTimeBrowse.asmx")]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        public string CinemaNowStore_CNBrowseAPI_RealTimeBrowse {
+        public string EvbeTecStore_CNBrowseAPI_RealTimeBrowse {
             get {
-                return ((string)(this["CinemaNowStore_CNBrowseAPI_RealTimeBrowse"]));
+                return ((string)(this["EvbeTecStore_CNBrowseAPI_RealTimeBrowse"]));
             }
         }
 

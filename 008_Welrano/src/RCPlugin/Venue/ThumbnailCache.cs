@@ -15,7 +15,7 @@ using System.Windows.Forms;
 using Framework;
 using static Framework.UTrace;
 using System.Runtime.CompilerServices;
-using HttpDownload = PelvaNia.Framework.HttpDownload;
+using HttpDownload = MediaManager.HttpDownloader;
 using Settings = SettingsAndPrefs.Settings;
 
 namespace Welrano.RCPlugin.Venue

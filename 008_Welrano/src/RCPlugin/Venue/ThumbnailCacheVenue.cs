@@ -18,8 +18,9 @@ using System.Threading;
 using PelvaNia.Framework;
 using Welrano.RCPlugin.Venue;
 using SettingsAndPrefs;
-using Welrano.RCPlugin.Venue.CNBrowseAPI;
+using Valletra.Venue.CNDownloadAPI;
 using UTrace = Framework.UTrace;
+using HttpDownload = MediaManager.HttpDownloader;
 
 namespace Welrano.RCPlugin.Venue
 {

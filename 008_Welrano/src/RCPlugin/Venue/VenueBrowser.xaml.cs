@@ -14,7 +14,6 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 
 using WinForms = System.Windows.Forms;
-using AxWMPLib;
 
 using PelvaNia.Framework;
 using MediaManager;

@@ -20,7 +20,6 @@ using ContentService;
 using System.Xml.Schema;
 
 using MediaManager;
-using AuthenticationService;
 using SettingsPrefsAndProfiles;
 
 namespace Welrano.RCPlugin.Venue

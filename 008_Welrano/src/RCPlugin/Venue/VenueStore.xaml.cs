@@ -10,7 +10,6 @@ namespace Welrano.RCPlugin.Venue
     using System;
     using System.IO;
     using PelvaNia.Framework;
-    using PelvaNia.Widgets;
     using UTrace = Framework.UTrace;
     using System.Runtime.InteropServices;
     using System.Security.Permissions;

@@ -9,14 +9,14 @@
  */
 using System;
 using System.Collections.Generic;
-using Valletra.Venue.AuthenticationService;
+using static Valletra.Venue.AuthenticationService;
 using Valletra.Venue.CNDownloadAPI;
 using System.Threading;
 using System.Windows.Forms;
 using Framework;
 using static Framework.UTrace;
 using System.Runtime.CompilerServices;
-using HttpDownload = PelvaNia.Framework.HttpDownload;
+using HttpDownload = MediaManager.HttpDownloader;
 using Settings = SettingsAndPrefs.Settings;
 
 namespace Welrano.RCPlugin.Venue

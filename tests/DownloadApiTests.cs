@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Web.Services.Protocols;
+using MediaManager;
+using Valletra.Venue;
+using Valletra.Venue.CNDownloadAPI;
+using VenueServer;
+using Xunit;
+
+namespace RNow.Tests
+{
+    [Collection("MediaService")]
+    public class DownloadApiTests : IDisposable
+    {
+        // Test-only: a store whose purchases are paid, granting a 48-hour rental of title 77.
+        class PaidDownloads : DownloadService
+        {
+            public override PurchaseResponse doPurchaseSavedbilling(string user, int skuId)
+            {
+                return new PurchaseResponse { PassID = AddGrant(user, skuId, 77, "Film", true) };
+            }
+        }
+
+        readonly VenueServer.VenueServer server = new VenueServer.VenueServer();
+        readonly string dir = Path.Combine(Path.GetTempPath(), "downloadapi-" + Guid.NewGuid().ToString("N"));
+        readonly AuthenticationService auth = AuthenticationService.Instance;
+
+        void Start(DownloadService download)
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Directory.CreateDirectory(Path.Combine(dir, "media"));
+            server.Download = download;
+            server.Start(port, dir);
+            AuthenticationService.DownloadAPI.Url = string.Format("http://127.0.0.1:{0}/api/DownloadAPI.asmx", port);
+        }
+
+        public void Dispose()
+        {
+            auth.SignOut();
+            server.Stop();
+            try
+            {
+                Directory.Delete(dir, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        [Fact]
+        public void SignInAcceptsOnlyAccountsMadeThroughCreateAccount()
+        {
+            Start(new DownloadService());
+            bool? changed = null;
+            auth.IsSignedInChanged += (o, e) => changed = e.NewValue;
+
+            Assert.NotEqual(0, auth.SignIn("ann", "pw"));
+            Assert.False(auth.IsSignedIn);
+            Assert.ThrowsAny<SoapException>(() => AuthenticationService.DownloadAPI.pollForDownloads());
+
+            Assert.Equal(0, auth.CreateAccount("ann", "pw", "", "", "F", "", "ann@example.org"));
+            Assert.True(changed);
+            auth.SignOut();
+            Assert.False(changed);
+            Assert.NotEqual(0, auth.SignIn("ann", "wrong"));
+            Assert.Equal(0, auth.SignIn("ann", "pw"));
+            Assert.True(auth.IsSignedIn);
+            Assert.Empty(AuthenticationService.DownloadAPI.pollForDownloads().ContentItems);
+        }
+
+        [Fact]
+        public void PurchaseAnswersUnpaidAndStartsNoDownload()
+        {
+            Start(new DownloadService());
+            Assert.Equal(0, auth.CreateAccount("bob", "pw", "", "", "M", "", "bob@example.org"));
+
+            BillingInfo billing;
+            Assert.Equal(2, auth.GetBillingInfo(out billing));
+            Assert.Null(billing);
+            Assert.NotEqual(0, auth.SetUserBillingInfo("4111111111111111", "0130", "Bob", "1 Road", "", "Town", "CA", "USA", "90000", "bob@example.org"));
+            PurchaseResponse purchase = AuthenticationService.DownloadAPI.doPurchaseSavedbilling(5, "", "no");
+            Assert.NotEqual(0, purchase.ResponseCode);
+            Assert.NotEqual(0, AuthenticationService.DownloadAPI.queueDownload(purchase.PassID).ResponseCode);
+            Assert.Empty(AuthenticationService.DownloadAPI.pollForDownloads().ContentItems);
+            Assert.Equal(0, AuthenticationService.DownloadAPI.getMyVideos(1, 25, StreamAPIPurchaseType.PurchaseRental, TitleTypeFilter.All, WatchStatus.New).TotalItems);
+        }
+
+        [Fact]
+        public void PolledPaidRentalIsStoredInTheLibraryAndDownloaded()
+        {
+            Start(new PaidDownloads());
+            byte[] media = Enumerable.Range(0, 100000).Select(i => (byte)i).ToArray();
+            File.WriteAllBytes(Path.Combine(dir, "media", "t77.wmv"), media);
+            ContentManager.MediaLoc = Path.Combine(dir, "library");
+            ContentManager.ContentLocation = Path.Combine(dir, "content.xml");
+            ContentManager.PassLocation = Path.Combine(dir, "pass.xml");
+            ContentManager.MetadataLocation = Path.Combine(dir, "metadata");
+            ContentManager.BoxartLocation = Path.Combine(dir, "res");
+            ContentManager.LoadAllMedia();
+            Assert.Equal(0, auth.CreateAccount("cy", "pw", "", "", "F", "", "cy@example.org"));
+
+            int passId = AuthenticationService.DownloadAPI.doPurchaseSavedbilling(5, "", "no").PassID;
+            Assert.Equal(0, AuthenticationService.DownloadAPI.queueDownload(passId).ResponseCode);
+            contentitem[] items = AuthenticationService.DownloadAPI.pollForDownloads().ContentItems;
+            auth.StartDownload(items, false);
+
+            Content content = ContentManager.GetContentByTitleId(77).Single();
+            Assert.Equal(passId, content.PassID);
+            Assert.Equal(EPurchaseType.Rent, content.PurchaseType);
+            Assert.Equal(items[0].pass.sku.dqid, MediaService.Instance.GetDownloadQueueId(content.ContentID));
+            string file = Path.Combine(content.FilePath, content.FileName);
+            for (int i = 0; i < 100 && !(File.Exists(file) && new System.IO.FileInfo(file).Length == media.Length); i++)
+                Thread.Sleep(100);
+            Assert.Equal(media, File.ReadAllBytes(file));
+        }
+    }
+}

@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Xml;
+using MediaManager;
+using Xunit;
+
+namespace RNow.Tests
+{
+    [Collection("MediaService")]
+    public class MediaServiceTests
+    {
+        static readonly string Dir = Path.Combine(Path.GetTempPath(), "mediaservice-" + Guid.NewGuid().ToString("N"));
+        static readonly byte[] Media = Enumerable.Range(0, 400000).Select(i => (byte)(i * 7)).ToArray();
+        static readonly MediaService Service = MediaService.Instance;
+        static readonly List<KeyValuePair<string, EDownloadStatus>> Updates = new List<KeyValuePair<string, EDownloadStatus>>();
+        static readonly List<string> Messages = new List<string>();
+        static readonly string Url;
+        static readonly int StartCount;
+        static readonly Dictionary<string, string> Ranges = new Dictionary<string, string>();
+
+        // One media file over HTTP with Content-Length and Range; paths with "slow" trickle it.
+        static MediaServiceTests()
+        {
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(Url = string.Format("http://127.0.0.1:{0}/", FreePort()));
+            listener.Start();
+            new Thread(() => { while (true) { HttpListenerContext c = listener.GetContext(); ThreadPool.QueueUserWorkItem(o => Serve(c)); } }) { IsBackground = true }.Start();
+            Service.DownloadUpdate += e => { lock (Updates) Updates.Add(new KeyValuePair<string, EDownloadStatus>(e.Item.ContentId, e.Item.DownloadState)); };
+            Service.MessageUpdate += (type, file) => { lock (Messages) Messages.Add(file); };
+            Service.Start(Dir + @"\media", Dir + @"\data\content.xml", Dir + @"\data\pass.xml", Dir + @"\data\metadata\", Dir + @"\data\metadata\res");
+            StartCount = Service.GetAllContent().Length;
+        }
+
+        static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        static void Serve(HttpListenerContext c)
+        {
+            try
+            {
+                int from = 0;
+                string range = c.Request.Headers["Range"];
+                if (range != null)
+                {
+                    lock (Ranges) Ranges[c.Request.Url.AbsolutePath] = range;
+                    from = int.Parse(range.Substring(6).TrimEnd('-'));
+                    c.Response.StatusCode = 206;
+                    c.Response.AddHeader("Content-Range", string.Format("bytes {0}-{1}/{2}", from, Media.Length - 1, Media.Length));
+                }
+                c.Response.ContentLength64 = Media.Length - from;
+                for (int i = from; i < Media.Length; i += 8192)
+                {
+                    c.Response.OutputStream.Write(Media, i, Math.Min(8192, Media.Length - i));
+                    if (c.Request.Url.AbsolutePath.Contains("slow")) Thread.Sleep(20);
+                }
+                c.Response.Close();
+            }
+            catch (Exception) { }
+        }
+
+        // Stores a title the way AuthenticationService.StartDownload does; the pass id is the title id.
+        static string Queue(int titleId, string url, EPurchaseType type, int daysSinceDownload)
+        {
+            string id = Guid.NewGuid().ToString();
+            Service.InsertPass(new Pass { PassId = titleId, AmtofUnits = 48, Unit = "h", PurchaseType = type, AutoDelete = 1,
+                Sku = new SkuInfo { ContentId = id, SkuId = 1, DqId = 2, LicenseUrl = Url + "licence", Downloaded = DateTime.Now.AddDays(-daysSinceDownload) } });
+            Service.InsertMetadata(new Metadata { TitleId = titleId, TitleName = "Film", ImageFiles = new List<Metadata.ImgFile>(),
+                TitleRule = new Metadata.TitleRules { ExpireDate = DateTime.MaxValue } });
+            Service.InsertContent(new Content { ContentID = id, FileName = "t" + titleId + ".wmv", PassID = titleId, TitleID = titleId,
+                Bitrate = 1500, Device = EDevice.Premium, DLInfo = new Content.DownloadInfo { Url = url } });
+            return id;
+        }
+
+        static bool Saw(string id, EDownloadStatus state)
+        {
+            lock (Updates) return Updates.Contains(new KeyValuePair<string, EDownloadStatus>(id, state));
+        }
+
+        static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 300 && !done(); i++) Thread.Sleep(100);
+            Assert.True(done());
+        }
+
+        static string FileOf(string id)
+        {
+            Content c = Service.GetContent(id);
+            return Path.Combine(c.FilePath, c.FileName);
+        }
+
+        [Fact]
+        public void StartOnEmptyFolderCreatesTheLibrary()
+        {
+            Assert.Equal(0, StartCount);
+            XmlDocument doc = new XmlDocument();
+            doc.Load(ContentManager.ContentLocation);
+            Assert.NotNull(doc.SelectSingleNode("ContentLib/Content"));
+            doc.Load(ContentManager.PassLocation);
+            Assert.NotNull(doc.SelectSingleNode("PassLib"));
+        }
+
+        [Fact]
+        public void QueuedTitleIsDownloadedAndMarkedDownloaded()
+        {
+            string id = Queue(101, Url + "t101.wmv", EPurchaseType.Buy, 0);
+            Service.StartDownload(id);
+            WaitFor(() => Service.GetContent(id).DLInfo == null);
+            Assert.Equal(Media, File.ReadAllBytes(FileOf(id)));
+            Assert.True(Saw(id, EDownloadStatus.DOWNLOADING) && Saw(id, EDownloadStatus.HEADER_COMPLETE) && Saw(id, EDownloadStatus.COMPLETE));
+            Assert.Null(Service.GetDownloadItem(id));
+        }
+
+        [Fact]
+        public void StoppedDownloadResumesWhereItStopped()
+        {
+            string id = Queue(102, Url + "slow/t102.wmv", EPurchaseType.Buy, 0);
+            Service.StartDownload(id);
+            WaitFor(() => Saw(id, EDownloadStatus.HEADER_COMPLETE));
+            Service.StopDownload();
+            WaitFor(() => Saw(id, EDownloadStatus.STOPPED));
+            long partial = new System.IO.FileInfo(FileOf(id)).Length;
+            Assert.InRange(partial, 1, Media.Length - 1);
+
+            Service.StartDownload(id);
+            WaitFor(() => Service.GetContent(id).DLInfo == null);
+            lock (Ranges) Assert.Equal("bytes=" + partial + "-", Ranges["/slow/t102.wmv"]);
+            Assert.Equal(Media, File.ReadAllBytes(FileOf(id)));
+        }
+
+        [Fact]
+        public void DeletedTitleLeavesLibraryPassAndDisk()
+        {
+            string id = Queue(103, Url + "t103.wmv", EPurchaseType.Buy, 0);
+            string folder = Service.GetContent(id).FilePath;
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(FileOf(id), "part");
+
+            Service.DeleteContent(id);
+            Assert.Null(Service.GetContent(id));
+            Assert.Null(Service.GetDownloadItem(id));
+            Assert.Null(Service.GetMetadata(103));
+            Assert.False(Directory.Exists(folder));
+            Assert.DoesNotContain("p103", File.ReadAllText(ContentManager.PassLocation));
+        }
+
+        [Fact]
+        public void AutoDeleteRemovesRentalsDownloadedOver30DaysAgo()
+        {
+            string expired = Queue(104, Url + "t104.wmv", EPurchaseType.Rent, 40);
+            string fresh = Queue(105, Url + "t105.wmv", EPurchaseType.Rent, 1);
+            Service.StartDeleteExpired(false);
+            Assert.Null(Service.GetContent(expired));
+            Assert.NotNull(Service.GetContent(fresh));
+        }
+
+        [Fact]
+        public void NewMediaLocationTakesUnfinishedTitles()
+        {
+            string id = Queue(106, Url + "t106.wmv", EPurchaseType.Buy, 0);
+            string old = Service.GetContent(id).FilePath;
+            Directory.CreateDirectory(old);
+            File.WriteAllText(FileOf(id), "part");
+            string dest = Path.Combine(Dir, "moved");
+
+            Service.SetMediaLocation(dest);
+            Assert.Equal(dest, Service.GetMediaLocation());
+            Assert.Equal(Path.Combine(dest, "t106"), Service.GetContent(id).FilePath);
+            Assert.Equal("part", File.ReadAllText(FileOf(id)));
+            Assert.False(Directory.Exists(old));
+        }
+
+        [Fact]
+        public void OlderLibraryFolderIsImported()
+        {
+            string old = Path.Combine(Dir, "old"), id = Guid.NewGuid().ToString();
+            Directory.CreateDirectory(Path.Combine(old, "metadata"));
+            File.WriteAllText(Path.Combine(old, "content.xml"), string.Format("<ContentLib><Content><f{0}><video><filename>t107.wmv</filename>" +
+                "<path>{1}</path><id>{0}</id><pid>107</pid><bitrate>1500</bitrate><device>1</device><titleid>107</titleid></video></f{0}></Content></ContentLib>", id, old));
+            File.WriteAllText(Path.Combine(old, "pass.xml"), string.Format("<PassLib><p107 pid=\"107\"><type>2</type>" +
+                "<s{0} skuid=\"1\" dqid=\"2\"><downloaded>{1}</downloaded></s{0}></p107></PassLib>", id, DateTime.Now));
+            File.WriteAllText(Path.Combine(old, "metadata", "107"), "<title><metadata><name>Old &amp;amp; New</name></metadata></title>");
+
+            Assert.True(Service.ImportJALLATRAVideos(old));
+            WaitFor(() => Service.GetMetadata(107) != null);
+            Assert.Equal("Old & New", Service.GetMetadata(107).TitleName);
+            Assert.Equal(EPurchaseType.Buy, Service.GetContent(id).PurchaseType);
+        }
+
+        [Fact]
+        public void LicenceFetchIsRefused()
+        {
+            string id = Queue(108, Url + "t108.wmv", EPurchaseType.Rent, 0);
+            Assert.False(LicenseManager.HaveLicense(id));
+            Assert.False(LicenseManager.GetLicense(id));
+        }
+
+        [Fact]
+        public void MissingOrCorruptContentXmlGivesEmptyLibrary()
+        {
+            string saved = ContentManager.ContentLocation;
+            try
+            {
+                ContentManager.ContentLocation = Path.Combine(Path.Combine(Dir, "other"), "content.xml");
+                Service.LoadAllMedia();
+                Assert.Empty(Service.GetAllContent());
+                Assert.Contains("<Content", File.ReadAllText(ContentManager.ContentLocation));
+
+                File.WriteAllText(ContentManager.ContentLocation, "<ContentLib><Cont");
+                Service.LoadAllMedia();
+                Assert.Empty(Service.GetAllContent());
+            }
+            finally
+            {
+                ContentManager.ContentLocation = saved;
+                Service.LoadAllMedia();
+            }
+        }
+
+        [Fact]
+        public void UnreachableUrlIsReportedAsMessage()
+        {
+            string id = Queue(109, string.Format("http://127.0.0.1:{0}/t109.wmv", FreePort()), EPurchaseType.Buy, 0);
+            try
+            {
+                Service.StartDownload(id);
+                lock (Messages) Assert.Contains(FileOf(id), Messages);
+            }
+            finally
+            {
+                Service.DeleteContent(id);
+            }
+        }
+    }
+}
