@@ -138,7 +138,7 @@ namespace Welrano.RCPlugin.Venue
             {
                 string purchaseMsgTemplate = TryFindResource("Confirm.PurchaseMessage") as string;
                 string purchaseType = TryFindResource("Confirm.Buy") as string;
-                if (PurchaseData.PurchaseType == PurchaseType.RENT)
+                if (PurchaseData.PurchaseType == StreamAPIPurchaseType.rent)
                     purchaseType = TryFindResource("Confirm.Rent") as string;
                 PurchaseMessage = string.Format(purchaseMsgTemplate, purchaseType, SkuPrice);
 
@@ -454,7 +454,7 @@ namespace Welrano.RCPlugin.Venue
                                 // Rentals are always queued for download whatever the preference,
                                 // because a rental is downloaded right away. Purchases are queued
                                 // only when the mode is Always or Ask.
-                                if (checkPortables || (PurchaseType.RENT == PurchaseData.PurchaseType))
+                                if (checkPortables || (StreamAPIPurchaseType.rent == PurchaseData.PurchaseType))
                                 {
                                     downloading = true;
                                     ListDownloadsAwaitingDeliveryByDeviceResponse listDownloadResponse;

@@ -25,11 +25,12 @@ namespace Welrano.RCPlugin.Venue
             // The catalogue store (browse, search, detail and TV detail pages).
             AddTask(new Task(), TVShowKey, "TV Shows", null, typeof(MovieStore));
             AddTask(new Task(), BrowserKey, "Browser", null, typeof(VenueBrowser));
-            // Library (MMTaskUI), player (VenuePlayer; the host finds it by the name "Player") and
-            // sign-in screens come with their own parts.
-            AddTask(new Task(), LibraryKey, "Library", null, null);
+            // The library: local and cloud titles (MMTaskUI, over Videos).
+            AddTask(new Task(), LibraryKey, "Library", null, typeof(MMTaskUI));
+            // Player (VenuePlayer; the host finds it by the name "Player") and sign-in screens
+            // come with their own parts.
             AddTask(new EmbeddedTask(), PlayerKey, "Player", null, null);
-            AddTask(new Task(), SignInKey, "Sign In", "Dialogs", null);
+            AddTask(new Task(), SignInKey, "Sign In", "Dialogs", typeof(VenueSignIn));
         }
 
         private void AddTask(Task task, string key, string displayName, string subCategoryKey, Type taskUIType)

@@ -1,6 +1,7 @@
 // Stand-in for the store's servers, for local runs and tests: an HttpListener on 127.0.0.1 that
-// answers the download/account web service (SOAP 1.1, DownloadService.cs) and serves static files
-// (media, box art) from a folder with Content-Length and Range.
+// answers the download/account web service (SOAP 1.1, DownloadService.cs) and the browse web service
+// (BrowseService.cs), and serves static files (media, box art, update manifest, logos, store pages)
+// from a folder with Content-Length and Range.
 // Usage: VenueServer <port> [folder]
 using System;
 using System.Collections.Generic;

@@ -165,8 +165,10 @@ namespace Welrano.RCPlugin.Venue
                     if (LocalThumbnailIsReady(path))
                         return;
 
-                    UTrace.TraceOut.Info("Downloading thumbnail for cloud video: {0}", string.Format(THUMB_NAIL_URL_ALT, titleId));
-                    download = new HttpDownload(localDir(), string.Format(THUMB_NAIL_URL_ALT, titleId));
+                    // The 175 art of the same box-art prefix: url ends in <prefix>321.jpg.
+                    string alt = string.Format(THUMB_NAIL_URL_ALT, url.Substring(url.LastIndexOf('/') + 1).Replace("321.jpg", ""));
+                    UTrace.TraceOut.Info("Downloading thumbnail for cloud video: {0}", alt);
+                    download = new HttpDownload(localDir(), alt);
                     download.SavedFileName = titleId.ToString() + ".jpg";
                     download.IgnoreWhenFileExist = true;
                     download.DoDownload();

@@ -2,25 +2,19 @@ using Framework;
 using System;
 using System.IO;
 using System.Net.NetworkInformation;
-using System.ServiceProcess;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows;
 using System.Web;
 using System.Xml.Serialization;
-using Soap3 = Microsoft.Web.Services3.Messaging;
 using System.Xml.XPath;
 
 using System.Windows.Controls;
 
-using Welrano.RCPlugin.Movie;
 using PelvaNia.Framework;
-using PlayMovie.Interop;
-using ContentService;
 using System.Xml.Schema;
 
 using MediaManager;
-using SettingsPrefsAndProfiles;
 
 namespace Welrano.RCPlugin.Venue
 {
