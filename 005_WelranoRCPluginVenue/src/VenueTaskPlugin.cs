@@ -27,9 +27,8 @@ namespace Welrano.RCPlugin.Venue
             AddTask(new Task(), BrowserKey, "Browser", null, typeof(VenueBrowser));
             // The library: local and cloud titles (MMTaskUI, over Videos).
             AddTask(new Task(), LibraryKey, "Library", null, typeof(MMTaskUI));
-            // Player (VenuePlayer; the host finds it by the name "Player") and sign-in screens
-            // come with their own parts.
-            AddTask(new EmbeddedTask(), PlayerKey, "Player", null, null);
+            // The player; the host finds it by the name "Player".
+            AddTask(new EmbeddedTask(), PlayerKey, "Player", null, typeof(VenuePlugin.VenuePlayer));
             AddTask(new Task(), SignInKey, "Sign In", "Dialogs", typeof(VenueSignIn));
         }
 

@@ -20,13 +20,15 @@ namespace Welrano.RCPlugin.Venue
 
         public MMTaskUI()
         {
+            // The data context is set first so the empty/no-result converters, which take no
+            // unset values, get real ones on their first call.
+            view = CollectionViewSource.GetDefaultView(videos);
+            DataContext = this;
             InitializeComponent();
             theInstance = this;
-            view = CollectionViewSource.GetDefaultView(videos);
-            view.Filter = delegate(object o) { return ((Video)o).TitleName.IndexOf(_Search.Text, StringComparison.CurrentCultureIgnoreCase) >= 0; };
+            view.Filter = delegate(object o) { return (((Video)o).TitleName ?? "").IndexOf(_Search.Text, StringComparison.CurrentCultureIgnoreCase) >= 0; };
             _List.ItemsSource = view;
             videos.CollectionChanged += delegate { NotifyPropertyChanged("NoSearchResult"); };
-            DataContext = this;
             Dispatcher.ShutdownStarted += delegate { videos.Uninit(); };
             videos.Init();
         }
@@ -101,10 +103,10 @@ namespace Welrano.RCPlugin.Venue
             Play(e.Parameter as PlayCommandArgs);
         }
 
-        /// <summary>The options ("-options", a dialog's Options button): the main window's settings.</summary>
+        /// <summary>"-options" or a dialog's Options button: the main window's settings (also when the library is not shown).</summary>
         private void cmdTutorial_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            PluginCommands.SettingsCommand.Execute(null, this);
+            PluginCommands.SettingsCommand.Execute(null, Application.Current.MainWindow);
         }
 
         /// <summary>Selects the title and downloads it if it is not on this computer (no disc burner here).</summary>
@@ -142,11 +144,8 @@ namespace Welrano.RCPlugin.Venue
 
         private void OnSearch(object sender, RoutedEventArgs e)
         {
-            if (view != null)
-            {
-                view.Refresh();
-                NotifyPropertyChanged("NoSearchResult");
-            }
+            view.Refresh();
+            NotifyPropertyChanged("NoSearchResult");
         }
 
         private void OnSelectionChanged(object sender, RoutedEventArgs e)
@@ -154,13 +153,12 @@ namespace Welrano.RCPlugin.Venue
             setLicensesRemainingText();
         }
 
-        /// <summary>A playable title plays (its first play starts a rental's clock); one not on this computer downloads.</summary>
+        /// <summary>A playable title plays (the player starts a rental's clock); one not on this computer downloads.</summary>
         private void OnPlay(object sender, RoutedEventArgs e)
         {
             Video v = CurrentVideo;
             if (v != null && v.IsPlayable)
             {
-                MediaManager.MediaService.Instance.SaveFirstPlay(v.Premium.ProviderMovieID);
                 Play(new PlayCommandArgs(v.Premium.FileName, 0));
             }
             else if (v != null && !v.IsLocal)

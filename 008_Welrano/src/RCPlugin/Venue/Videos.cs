@@ -728,7 +728,9 @@ namespace Welrano.RCPlugin.Venue
                     var video = FindByGuid(e.Item.ContentId);
                     if (video != null)
                     {
-                        DownloadNotification(video, e);
+                        // Notices are a TouchSmart feature (the same setting App copies to "IsTouchSmart").
+                        if (SettingsAndPrefs.Settings.Registry.IsTouchSmart)
+                            DownloadNotification(video, e);
                         video.DownloadUpdate(e);
                         // the download speed is very fast sometimes, removeVideo will cause a crash
                         if (video.Status != MediaManager.EStatus.DownloadPaused && video.Status != MediaManager.EStatus.Downloading 

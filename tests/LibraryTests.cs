@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Threading;
+using MediaManager;
+using Valletra.Venue;
+using VenueServer;
+using Welrano.RCPlugin.Venue;
+using Xunit;
+
+namespace RNow.Tests
+{
+    // The library model (Videos, VideoListCache) against the stand-in server. MMTaskUI and the
+    // converters are WPF (PresentationFramework), which Mono lacks: they are built, not run.
+    [Collection("MediaService")]
+    public class LibraryTests : IDisposable
+    {
+        // Test-only: grants passes straight away (the stand-in's purchases are never paid).
+        class Grants : DownloadService
+        {
+            public int Grant(string user, int titleId, string name, bool rent)
+            {
+                return AddGrant(user, 5, titleId, name, rent);
+            }
+        }
+
+        readonly VenueServer.VenueServer server = new VenueServer.VenueServer();
+        readonly Grants grants = new Grants();
+        readonly string dir = Path.Combine(Path.GetTempPath(), "library-" + Guid.NewGuid().ToString("N"));
+        readonly AuthenticationService auth = AuthenticationService.Instance;
+
+        public LibraryTests()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Directory.CreateDirectory(Path.Combine(dir, "media"));
+            server.Download = grants;
+            server.Start(port, dir);
+            AuthenticationService.DownloadAPI.Url = string.Format("http://127.0.0.1:{0}/api/DownloadAPI.asmx", port);
+            SettingsAndPrefs.Settings.ApplicationDataPath = dir;
+        }
+
+        public void Dispose()
+        {
+            auth.SignOut();
+            server.Stop();
+            SettingsAndPrefs.Settings.ApplicationDataPath = null;
+            try
+            {
+                Directory.Delete(dir, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        static void Pump(Func<bool> done)
+        {
+            for (int i = 0; i < 300 && !done(); i++)
+            {
+                DispatcherFrame frame = new DispatcherFrame();
+                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new DispatcherOperationCallback(o => { frame.Continue = false; return null; }), null);
+                try
+                {
+                    Dispatcher.PushFrame(frame);
+                }
+                catch (System.Reflection.TargetInvocationException e) when (e.InnerException.Message.Contains("PresentationCore"))
+                {
+                    // Mono has no WPF: the thumbnail check (BitmapDecoder) after a list update fails.
+                }
+                Thread.Sleep(100);
+            }
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void MyVideosArePagedThenKnownTitlesStopARefreshAndMissingOnesAreRemoved()
+        {
+            Assert.Equal(0, auth.CreateAccount("pager", "pw", "", "", "F", "", "pager@example.org"));
+            for (int i = 0; i < 30; i++)
+                grants.Grant("pager", 100 + i, "T" + i, i % 2 == 0);
+            List<int> pages = new List<int>();
+            int removed = -1;
+            AutoResetEvent end = new AutoResetEvent(false);
+            VideoListCache cache = new VideoListCache();
+            cache.ListChanged = (added, gone) => { if (added != null) pages.Add(added.Length); else removed = gone.Length; };
+            cache.VideoListUpdateEnd += (o, e) => end.Set();
+
+            cache.StartRefreshVideoList();
+            Assert.True(end.WaitOne(10000));
+            Assert.Equal(new[] { 25, 5 }, pages);
+            Assert.Equal(0, removed);
+
+            pages.Clear();
+            cache.StartRefreshVideoList();
+            Assert.True(end.WaitOne(10000));
+            Assert.Equal(new[] { 0 }, pages);
+            Assert.Equal(1, cache.UpdateCount);
+
+            auth.SignOut();
+            Assert.Equal(0, auth.CreateAccount("other", "pw", "", "", "F", "", "other@example.org"));
+            grants.Grant("other", 200, "Other", false);
+            pages.Clear();
+            cache.StartRefreshVideoList();
+            Assert.True(end.WaitOne(10000));
+            Assert.Equal(new[] { 1 }, pages);
+            Assert.Equal(30, removed);
+        }
+
+        [Fact]
+        public void CloudRentalDownloadsBecomesPlayableStartsItsClockAtFirstPlayAndIsDeleted()
+        {
+            Assert.Equal(0, auth.CreateAccount("lib", "pw", "", "", "F", "", "lib@example.org"));
+            File.WriteAllBytes(Path.Combine(dir, "media", "t88.wmv"), new byte[50000]);
+            int rental = grants.Grant("lib", 88, "Night &amp; Day", true);
+            grants.Grant("lib", 89, "Bought", false);
+            ContentManager.MediaLoc = Path.Combine(dir, "library");
+            ContentManager.ContentLocation = Path.Combine(dir, "content.xml");
+            ContentManager.PassLocation = Path.Combine(dir, "pass.xml");
+            ContentManager.MetadataLocation = Path.Combine(dir, "metadata");
+            ContentManager.BoxartLocation = Path.Combine(dir, "res");
+            ContentManager.LoadAllMedia();
+
+            Videos videos = new Videos();
+            videos.Init();
+            Pump(() => videos.Count == 2);
+            Video video = videos.Single(v => v.PassID == rental);
+            Assert.Equal("Night & Day", video.TitleName);
+            Assert.Equal(48, video.ViewingTime);
+            Assert.Equal(int.MaxValue, videos.Single(v => v.PassID != rental).ViewingTime);
+            Assert.False(video.IsLocal);
+
+            videos.Download(video);
+            Pump(() => video.Status == EStatus.Complete);
+            Assert.True(video.IsPlayable);
+            Assert.Equal(DateTime.MaxValue, video.ExpireTime);
+
+            MediaService.Instance.SaveFirstPlay(video.Premium.ProviderMovieID);
+            Pump(() => video.ExpireTime != DateTime.MaxValue);
+            Assert.InRange(video.ExpireTime, DateTime.Now.AddHours(47.9), DateTime.Now.AddHours(48));
+
+            string file = video.Premium.FileName;
+            videos.Delete(video);
+            Assert.Equal(EStatus.NotOnThisLaptop, video.Status);
+            Assert.False(File.Exists(file));
+            videos.Uninit();
+        }
+    }
+}
