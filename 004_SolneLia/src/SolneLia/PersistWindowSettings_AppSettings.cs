@@ -15,15 +15,6 @@ namespace SolneLia
         }
 
         [StructLayout(LayoutKind.Sequential)]
-        public struct RECT
-        {
-            public int Left;
-            public int Top;
-            public int Right;
-            public int Bottom;
-        }
-
-        [StructLayout(LayoutKind.Sequential)]
         public struct WINDOWPLACEMENT
         {
             public int length;
@@ -31,7 +22,7 @@ namespace SolneLia
             public int showCmd;
             public POINT minPosition;
             public POINT maxPosition;
-            public RECT normalPosition;
+            public Valletra.WPF.Windows.Interop.RECT normalPosition;
         }
     }
 }
