@@ -6,6 +6,7 @@ using Xunit;
 
 namespace RNow.Tests
 {
+    [Collection("MediaService")] // LibraryTests moves Settings.ApplicationDataPath
     public class AppTests
     {
         [Fact]

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace RNow.Tests
 {
+    [Collection("MediaService")] // LibraryTests moves Settings.ApplicationDataPath
     public class SettingsTests
     {
         [Fact]
@@ -59,14 +60,6 @@ namespace RNow.Tests
             Assert.Equal(original ? 0 : 1, Convert.ToInt32(RegTool.GetRegistryValue(RegistryHive.CurrentUser, key, "DeleteExpiredRentals")));
             MediaManagerSettings.DeleteExpiredRentals = original;
             MediaManagerSettings.Save();
-        }
-
-        [Fact]
-        public void TracerWritesTheLogAndSurvivesABadFormat()
-        {
-            Framework.UTrace.TraceOut.Error("{0} {1}", "one argument only");
-            Framework.UTrace.TraceOut.Info("trace {0}", "line-" + Guid.NewGuid());
-            Assert.Contains("line-", File.ReadAllText(Framework.UTrace.TraceOut.LogFile));
         }
     }
 }

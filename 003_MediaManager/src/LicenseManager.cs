@@ -68,7 +68,7 @@ namespace MediaManager
             try
             {
                 LicenseManagerWrapper.RN_Init();
-                Framework.UTrace.TraceOut.Info("start to revoke license: licRevokeUrl: {0}\nlicRevokeAckUrl: {1}\nlicurl: {2}\nappId:{3}\nfilePath: {4}\nassetType: {5}", licRevokeUrl, licRevokeAckUrl, licurl, passid, appId, filePath);
+                Framework.UTrace.TraceOut.Info("start to revoke license: licRevokeUrl: {0}\nlicRevokeAckUrl: {1}\nlicurl: {2}\npassid: {3}\nappId:{4}\nfilePath: {5}\nassetType: {6}", licRevokeUrl, licRevokeAckUrl, licurl, passid, appId, filePath, assetType);
                 ret = LicenseManagerWrapper.RN_DeleteLicense(licRevokeUrl, licRevokeAckUrl, passid.ToString(), appId, filePath, (int)assetType, out lRetval);
                 Framework.UTrace.TraceOut.Info("revoke result: {0}", lRetval);
 

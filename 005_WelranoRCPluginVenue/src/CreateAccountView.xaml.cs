@@ -72,7 +72,7 @@ namespace Welrano.RCPlugin.Venue
                 // The page is hidden while the confirmation is shown, and restored only if the
                 // user declines.
                 LayoutRoot.Visibility = Visibility.Hidden;
-                // A result of 0 is the first button, labelled No, so the user stays in the wizard.
+                // A result of 0 is No (the Cancel-role button), so the user stays in the wizard.
                 if (messageDialog.ShowDialog() == 0)
                 {
                     LayoutRoot.Visibility = Visibility.Visible;
@@ -198,8 +198,8 @@ namespace Welrano.RCPlugin.Venue
                     text = "Store.Error_NotConnectedExplain";
                 }
 
-                // Button order is Try Again then Cancel, so a result of 0 means the user picked
-                // Try Again. That result closes the dialog, and any other result retries.
+                // A result of 0 is Cancel (the Cancel-role button), which closes the dialog; Try
+                // Again (1) retries.
                 if (MessageDialog.ShowMessage(this.TryFindResource(title) as string,
                                 this.TryFindResource("Store.Error_CannotContact") as string,
                                 this.TryFindResource(text) as string, this.TryFindResource("TextCommon.TryAgain") as string,

@@ -35,6 +35,7 @@ namespace Welrano.RCPlugin.Venue
             CommandBindings.Add(new CommandBinding(PurchaseCmd, cmdPurchase_Executed));
             CommandBindings.Add(new CommandBinding(PluginCommands.HomeCommand, cmdHome_Executed));
             CommandBindings.Add(new CommandBinding(PluginCommands.BackCommand, cmdBack_Executed));
+            CommandBindings.Add(new CommandBinding(PluginCommands.FlickCommand, cmdFlick_Executed));
         }
 
         public static EvbeTecStore Instance
@@ -89,6 +90,13 @@ namespace Welrano.RCPlugin.Venue
                 _frame.GoBack();
             else
                 cmdHome_Executed(sender, e);
+        }
+
+        /// <summary>A flick sent to the store goes on to the page in its frame (LibraryView binds it).</summary>
+        private void cmdFlick_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (e.Source == this)
+                PluginCommands.FlickCommand.Execute(e.Parameter, _frame.Content as System.Windows.IInputElement);
         }
 
         private void cmdSelect_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -628,12 +628,9 @@ namespace Welrano.RCPlugin.Venue
 
                     if (!_error_loading_store)
                     {
-                        //Initialize Background threads
-                        this._DataThread.DoWork += new DoWorkEventHandler(_DataThread_DoWork);
-                        this._DataThread.RunWorkerCompleted += new RunWorkerCompletedEventHandler(_DataThread_RunWorkerCompleted);
+                        // The workers' handlers were added in Loaded, which ran the same setup when
+                        // the categories first failed; adding them again would run each page loop twice.
                         this._DataThread.WorkerSupportsCancellation = true;
-
-                        _DisplayViewableItemsThread.DoWork += new DoWorkEventHandler(_DisplayViewableItemsThread_DoWork);
                         _DisplayViewableItemsThread.WorkerSupportsCancellation = true;
 
 

@@ -4,8 +4,9 @@ using System.Windows.Controls;
 namespace PelvaNia.Framework
 {
     /// <summary>
-    /// Dialog with a main instruction, up to two messages and one or two buttons. A button ends
-    /// the dialog with its index (0 or 1) through EndDialogCommand.
+    /// Dialog with a main instruction, up to two messages and one or two buttons. Through
+    /// EndDialogCommand the Cancel-role button (ButtonBehavior) ends the dialog with 0, as Escape
+    /// and the close button do, and the other button with 1.
     /// </summary>
     public class MessageDialog : DialogTask
     {
@@ -43,12 +44,11 @@ namespace PelvaNia.Framework
                 all[i].MinWidth = 75;
                 all[i].Margin = new Thickness(6, 4, 0, 0);
                 all[i].Command = EndDialogCommand;
-                all[i].CommandParameter = i;
                 buttons.Children.Add(all[i]);
             }
             panel.Children.Add(buttons);
             Content = panel;
-            ButtonBehavior = ButtonBehaviors.Button1IsCancel;
+            ButtonBehavior = ButtonBehaviors.Button2IsCancel;
         }
 
         public string MainInstruction
@@ -94,6 +94,8 @@ namespace PelvaNia.Framework
             {
                 button1.IsCancel = value == ButtonBehaviors.Button1IsCancel;
                 button2.IsCancel = !button1.IsCancel;
+                button1.CommandParameter = button1.IsCancel ? 0 : 1;
+                button2.CommandParameter = button2.IsCancel ? 0 : 1;
             }
         }
 
@@ -110,12 +112,12 @@ namespace PelvaNia.Framework
 
         public static int ShowMessage(string title, string mainInstruction, string message, string button1Text, string button2Text)
         {
-            return ShowMessage(title, mainInstruction, message, null, button1Text, button2Text, ButtonBehaviors.Button1IsCancel);
+            return ShowMessage(title, mainInstruction, message, null, button1Text, button2Text, ButtonBehaviors.Button2IsCancel);
         }
 
         /// <summary>
-        /// Shows the dialog modally; a null button2Text shows one button. Returns the index of
-        /// the button pressed (0 also for Escape or the close button).
+        /// Shows the dialog modally; a null button2Text shows one button. Returns 0 for the
+        /// Cancel-role button (also for Escape or the close button), 1 for the other.
         /// </summary>
         public static int ShowMessage(string title, string mainInstruction, string message, string message2, string button1Text, string button2Text, ButtonBehaviors buttonBehavior)
         {
