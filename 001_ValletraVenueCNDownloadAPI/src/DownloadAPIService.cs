@@ -134,22 +134,29 @@ namespace Valletra.Venue.CNDownloadAPI
 
     public delegate void getBonusAssetURLCompletedEventHandler(object sender, getBonusAssetURLCompletedEventArgs e);
 
-    public class getBonusAssetURLCompletedEventArgs : AsyncCompletedEventArgs
+    public class getBonusAssetURLCompletedEventArgs : ServiceCompletedEventArgs<BonusAssetURLResponse>
+    {
+        internal getBonusAssetURLCompletedEventArgs(object[] results, Exception exception, bool cancelled, object userState)
+            : base(results, exception, cancelled, userState) { }
+    }
+
+    /// <summary>The reply of an asynchronous web method, for this client and the browse client.</summary>
+    public class ServiceCompletedEventArgs<T> : AsyncCompletedEventArgs
     {
         private object[] results;
 
-        internal getBonusAssetURLCompletedEventArgs(object[] results, Exception exception, bool cancelled, object userState)
+        protected ServiceCompletedEventArgs(object[] results, Exception exception, bool cancelled, object userState)
             : base(exception, cancelled, userState)
         {
             this.results = results;
         }
 
-        public BonusAssetURLResponse Result
+        public T Result
         {
             get
             {
                 RaiseExceptionIfNecessary();
-                return (BonusAssetURLResponse)results[0];
+                return (T)results[0];
             }
         }
     }

@@ -3,7 +3,6 @@
 namespace Welrano.RCPlugin.Venue.CNBrowseAPI
 {
     using System;
-    using System.ComponentModel;
     using Valletra.Venue.CNDownloadAPI;
 
     public class Genre
@@ -44,52 +43,32 @@ namespace Welrano.RCPlugin.Venue.CNBrowseAPI
         public TitleListing[] Titles { get; set; }
     }
 
-    public class BrowseCompletedEventArgs<T> : AsyncCompletedEventArgs
-    {
-        private object[] results;
-
-        internal BrowseCompletedEventArgs(object[] results, Exception exception, bool cancelled, object userState)
-            : base(exception, cancelled, userState)
-        {
-            this.results = results;
-        }
-
-        public T Result
-        {
-            get
-            {
-                RaiseExceptionIfNecessary();
-                return (T)results[0];
-            }
-        }
-    }
-
     public delegate void getNavigationCompletedEventHandler(object sender, getNavigationCompletedEventArgs e);
-    public class getNavigationCompletedEventArgs : BrowseCompletedEventArgs<GenreRequest>
+    public class getNavigationCompletedEventArgs : ServiceCompletedEventArgs<GenreRequest>
     {
         internal getNavigationCompletedEventArgs(object[] r, Exception e, bool c, object s) : base(r, e, c, s) { }
     }
 
     public delegate void searchForTitleDetailCompletedEventHandler(object sender, searchForTitleDetailCompletedEventArgs e);
-    public class searchForTitleDetailCompletedEventArgs : BrowseCompletedEventArgs<GetTitlesResponse>
+    public class searchForTitleDetailCompletedEventArgs : ServiceCompletedEventArgs<GetTitlesResponse>
     {
         internal searchForTitleDetailCompletedEventArgs(object[] r, Exception e, bool c, object s) : base(r, e, c, s) { }
     }
 
     public delegate void getTitlesByNavigationCompletedEventHandler(object sender, getTitlesByNavigationCompletedEventArgs e);
-    public class getTitlesByNavigationCompletedEventArgs : BrowseCompletedEventArgs<GetTitlesResponse>
+    public class getTitlesByNavigationCompletedEventArgs : ServiceCompletedEventArgs<GetTitlesResponse>
     {
         internal getTitlesByNavigationCompletedEventArgs(object[] r, Exception e, bool c, object s) : base(r, e, c, s) { }
     }
 
     public delegate void getTitleListingCompletedEventHandler(object sender, getTitleListingCompletedEventArgs e);
-    public class getTitleListingCompletedEventArgs : BrowseCompletedEventArgs<TitleListingResponse>
+    public class getTitleListingCompletedEventArgs : ServiceCompletedEventArgs<TitleListingResponse>
     {
         internal getTitleListingCompletedEventArgs(object[] r, Exception e, bool c, object s) : base(r, e, c, s) { }
     }
 
     public delegate void getRecommendedTitlesCompletedEventHandler(object sender, getRecommendedTitlesCompletedEventArgs e);
-    public class getRecommendedTitlesCompletedEventArgs : BrowseCompletedEventArgs<RecommendedTitlesResponse>
+    public class getRecommendedTitlesCompletedEventArgs : ServiceCompletedEventArgs<RecommendedTitlesResponse>
     {
         internal getRecommendedTitlesCompletedEventArgs(object[] r, Exception e, bool c, object s) : base(r, e, c, s) { }
     }
