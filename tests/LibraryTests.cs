@@ -60,7 +60,7 @@ namespace RNow.Tests
             }
         }
 
-        static void Pump(Func<bool> done)
+        internal static void Pump(Func<bool> done)
         {
             for (int i = 0; i < 300 && !done(); i++)
             {

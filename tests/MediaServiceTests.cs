@@ -4,9 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Xml;
 using MediaManager;
+using SettingsAndPrefs;
+using Welrano.RCPlugin.Venue;
 using Xunit;
 
 namespace RNow.Tests
@@ -23,7 +26,8 @@ namespace RNow.Tests
         static readonly int StartCount;
         static readonly Dictionary<string, string> Ranges = new Dictionary<string, string>();
 
-        // One media file over HTTP with Content-Length and Range; paths with "slow" trickle it.
+        // One media file over HTTP with Content-Length and Range; paths with "slow" trickle it,
+        // those with "fail" break off half way.
         static MediaServiceTests()
         {
             HttpListener listener = new HttpListener();
@@ -62,7 +66,12 @@ namespace RNow.Tests
                 for (int i = from; i < Media.Length; i += 8192)
                 {
                     c.Response.OutputStream.Write(Media, i, Math.Min(8192, Media.Length - i));
-                    if (c.Request.Url.AbsolutePath.Contains("slow")) Thread.Sleep(20);
+                    if (c.Request.Url.AbsolutePath.Contains("slow")) Thread.Sleep(50);
+                    if (c.Request.Url.AbsolutePath.Contains("fail") && i > Media.Length / 2)
+                    {
+                        c.Response.Abort();
+                        return;
+                    }
                 }
                 c.Response.Close();
             }
@@ -128,7 +137,7 @@ namespace RNow.Tests
             Service.StartDownload(id);
             WaitFor(() => Saw(id, EDownloadStatus.HEADER_COMPLETE));
             Service.StopDownload();
-            WaitFor(() => Saw(id, EDownloadStatus.STOPPED));
+            WaitFor(() => Saw(id, EDownloadStatus.PAUSED));
             long partial = new System.IO.FileInfo(FileOf(id)).Length;
             Assert.InRange(partial, 1, Media.Length - 1);
 
@@ -136,6 +145,50 @@ namespace RNow.Tests
             WaitFor(() => Service.GetContent(id).DLInfo == null);
             lock (Ranges) Assert.Equal("bytes=" + partial + "-", Ranges["/slow/t102.wmv"]);
             Assert.Equal(Media, File.ReadAllBytes(FileOf(id)));
+        }
+
+        [Fact]
+        public void LibraryRowShowsProgressPauseAndFailureAndTheTrayOneStartPerDownload()
+        {
+            string id = Queue(110, Url + "slow/t110.wmv", EPurchaseType.Buy, 0);
+            string failing = Queue(111, Url + "slow/fail/t111.wmv", EPurchaseType.Buy, 0);
+            bool notify = MediaManagerSettings.NotifyEnabled;
+            MediaManagerSettings.NotifyEnabled = true;
+            // The signed-in list holds every pass and the local files join it (a new local entry
+            // would load box art through WPF, which Mono lacks).
+            Videos videos = new Videos();
+            foreach (Content c in Service.GetAllContent())
+                videos.Add(new Video { PassID = c.PassID });
+            videos.Init();
+            try
+            {
+                using (TrayIcon.TrayIcon tray = new TrayIcon.TrayIcon())
+                {
+                    Video video = videos.Single(v => v.PassID == 110);
+                    Service.StartDownload(id);
+                    LibraryTests.Pump(() => video.Status == EStatus.Downloading && video.Percent > 0 && video.Percent < 100);
+                    Service.StopDownload();
+                    LibraryTests.Pump(() => video.Status == EStatus.DownloadPaused);
+                    System.ComponentModel.ComponentResourceManager res = new System.ComponentModel.ComponentResourceManager(typeof(TrayIcon.TrayIcon));
+                    Assert.Equal(new[] { res.GetString("START_DOWNLOAD") + "Film", res.GetString("STOP_DOWNLOAD") + "Film" },
+                        (Queue<string>)typeof(TrayIcon.TrayIcon).GetField("m_strMsgQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tray));
+                }
+
+                Video broken = videos.Single(v => v.PassID == 111);
+                Service.StartDownload(failing);
+                LibraryTests.Pump(() => broken.Status == EStatus.DownloadError);
+                lock (Messages) Assert.Contains(FileOf(failing), Messages);
+            }
+            finally
+            {
+                videos.Uninit();
+                // Uninit leaves the list listening for sign-in; the library tests sign in later.
+                Valletra.Venue.AuthenticationService.Instance.IsSignedInChanged -= (Valletra.Venue.IsSignedInChangedEventHandler)
+                    Delegate.CreateDelegate(typeof(Valletra.Venue.IsSignedInChangedEventHandler), videos, "AuthenticationService_IsSignedInChanged");
+                MediaManagerSettings.NotifyEnabled = notify;
+                Service.DeleteContent(id);
+                Service.DeleteContent(failing);
+            }
         }
 
         [Fact]

@@ -1049,7 +1049,7 @@ namespace MediaManager
                 // entries, so a download in progress can be started again afterwards.
                 bool restartDownload = false;
                 DownloadItem dItem = MediaService.Instance.GetDownloadItem(oldContent.ContentID);
-                if (dItem != null && dItem.DownloadState == EDownloadStatus.DOWNLOADING)
+                if (dItem != null && dItem.IsDownloading())
                 {
                     restartDownload = true;
                 }

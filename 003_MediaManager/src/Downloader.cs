@@ -49,7 +49,7 @@ namespace MediaManager
         }
 
         /// <summary>
-        /// Ends the transfer; the thread then raises STOPPED and keeps the bytes on disk.
+        /// Ends the transfer; the thread then raises PAUSED and keeps the bytes on disk.
         /// </summary>
         public void Stop()
         {
@@ -125,7 +125,7 @@ namespace MediaManager
             mIsDownloading = false;
             if (mStop)
             {
-                Raise(EDownloadStatus.STOPPED);
+                Raise(EDownloadStatus.PAUSED);
             }
             else if (error == null && item.BytesDownloaded >= item.TotalSize)
             {

@@ -626,9 +626,9 @@ namespace SolneLia
             }
 
             (MainWindow as MainWindow).ShowTaskUI();
-            ExecuteCommandFromCommandLine();
 
             Mouse.OverrideCursor = oldCursor;
+            ExecuteCommandFromCommandLine();
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.IO;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
@@ -98,9 +99,17 @@ namespace Welrano.RCPlugin.Venue
             }
         }
 
+        /// <summary>"-play": a library title's file that is not playable (an expired rental) is refused as OnPlay refuses it; any other file plays.</summary>
         private void cmdLaunchToPlay_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            Play(e.Parameter as PlayCommandArgs);
+            PlayCommandArgs args = e.Parameter as PlayCommandArgs;
+            foreach (Video v in videos)
+            {
+                if (args != null && v.Premium != null && !v.IsPlayable && File.Exists(args.MoviePath)
+                    && String.Equals(v.Premium.FileName, Path.GetFullPath(args.MoviePath), StringComparison.OrdinalIgnoreCase))
+                    return;
+            }
+            Play(args);
         }
 
         /// <summary>"-options" or a dialog's Options button: the main window's settings (also when the library is not shown).</summary>

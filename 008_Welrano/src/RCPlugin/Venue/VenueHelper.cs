@@ -37,11 +37,11 @@ namespace Welrano.RCPlugin.Venue
             CurrentFileSize = e.Item.BytesDownloaded;
             DownloadPercent = (int)e.Item.PercentComplete;
             // Until the first byte arrives the file reports Queued, whatever state the download
-            // manager gives.
+            // manager gives; the header and progress updates of a transfer are Downloading.
             if (CurrentFileSize == 0)
                 DownloadStatus = EDownloadStatus.Queued;
             else
-                DownloadStatus = e.Item.DownloadState;
+                DownloadStatus = e.Item.IsDownloading() ? EDownloadStatus.Downloading : e.Item.DownloadState;
         }
 
         /// <summary>
@@ -358,6 +358,10 @@ namespace Welrano.RCPlugin.Venue
                         // unavailable.
                         SecondsToPlayback = uint.MaxValue;
                         break;
+                    case EDownloadStatus.PAUSED:
+                        Status = EStatus.DownloadPaused;
+                        SecondsToPlayback = uint.MaxValue;
+                        break;
                     case EDownloadStatus.Error:
                         Status = EStatus.DownloadError;
                         SecondsToPlayback = uint.MaxValue;
@@ -393,6 +397,9 @@ namespace Welrano.RCPlugin.Venue
                         break;
                     case EDownloadStatus.Queued:
                         Status = EStatus.PortableDownloadQueued;
+                        break;
+                    case EDownloadStatus.PAUSED:
+                        Status = EStatus.PortableDownloadPaused;
                         break;
                     case EDownloadStatus.Error:
                         Status = EStatus.PortableDownloadError;

@@ -709,8 +709,8 @@ namespace Welrano.RCPlugin.Venue
         }
 
         /// <summary>
-        /// Only enqueued, paused, in-progress and complete states reach here, so the DLD_DELETED
-        /// branch below can never run.
+        /// Only enqueued, paused, in-progress (with its header and progress updates), failed and
+        /// complete states reach here, so the DLD_DELETED branch below can never run.
         /// </summary>
         private void DownloadUpdate(MediaManager.DownloadUpdateArgs e)
         {
@@ -721,6 +721,9 @@ namespace Welrano.RCPlugin.Venue
                                 { MediaManager.EDownloadStatus.DLD_ENQUEUED,
                                 MediaManager.EDownloadStatus.DLD_PAUSED,         
                                 MediaManager.EDownloadStatus.DLD_INPROGRESS,
+                                MediaManager.EDownloadStatus.HEADER_COMPLETE,
+                                MediaManager.EDownloadStatus.PROGRESS_UPDATE,
+                                MediaManager.EDownloadStatus.Error,
                                 MediaManager.EDownloadStatus.DLD_COMPLETE};
 
                 if (list.Contains(e.Item.DownloadState))

@@ -407,6 +407,9 @@ namespace Welrano.RCPlugin.WMP
                 TraceOut.Info("Enter Virtual DoubleClick");
                 VenuePlayer.EnterOrExitFullScreenCommand.Execute(null, System.Windows.Application.Current.MainWindow);
             }
+            // The right button (2) opens this class's own menu in place of the control's.
+            if (e.nButton == 2)
+                _ContextMenuStrip.Show(Control.MousePosition);
             bClicked = false;
         }
 

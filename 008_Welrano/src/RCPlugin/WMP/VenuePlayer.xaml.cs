@@ -149,6 +149,15 @@ namespace VenuePlugin
             EnterOrExitFullScreen();
         }
 
+        /// <summary>
+        /// A-B repeat on or off; off hides and clears the A and B marks. It starts on, as the marks
+        /// are shown, because with both marks hidden the seek bar no longer moves its playhead.
+        /// </summary>
+        private void OnRepeat(object sender, RoutedEventArgs e)
+        {
+            _SeekBar.SetRepeatButtonState(_BtnRepeat.IsChecked == true);
+        }
+
         private void OnVolume(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             _player.settings.volume = (int)e.NewValue;
