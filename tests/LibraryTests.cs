@@ -151,5 +151,43 @@ namespace RNow.Tests
             Assert.False(File.Exists(file));
             videos.Uninit();
         }
+
+        [Fact]
+        public void ArrivingPlayerGetsEachPortableFileOnThisPcInTurnAndAnErrorPutsTheRowBack()
+        {
+            string device = Path.Combine(dir, "device");
+            Directory.CreateDirectory(device);
+            Environment.SetEnvironmentVariable("RN_DEVICE_FOLDER", device);
+            Videos videos = new Videos();
+            for (int i = 0; i < 3; i++)
+            {
+                string file = Path.Combine(dir, "p" + i + ".wmv");
+                File.WriteAllBytes(file, new byte[300000 + i]);
+                videos.Add(new Video { PassID = i, Portable = new VideoFile { FileName = file, DownloadStatus = i == 1 ? EDownloadStatus.Queued : EDownloadStatus.Complete } });
+            }
+            Func<int, int, Video> post = (msg, value) => { bool handled = false; DeviceManager.WndProc(IntPtr.Zero, 0x0400 + msg, IntPtr.Zero, (IntPtr)value, ref handled); return SyncService.CurrentSyncVideo; };
+            typeof(SyncService).GetMethod("Listen", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { videos });
+            try
+            {
+                Assert.Same(videos[0], post(100, (int)EPortableDeviceEvent.DEVICE_ARRIVED));
+                Assert.Equal(EStatus.ContactingPlayer, videos[0].Status);
+                Pump(() => DeviceManager.GetSyncProgress() == 100 && File.Exists(Path.Combine(device, "p0.wmv")));
+                post(101, 0);
+                Assert.Equal(EStatus.DownloadingContent, videos[0].Status);
+                Assert.Equal(100, videos[0].Percent);
+
+                Assert.Same(videos[2], post(102, (int)ESynchError.SYNCH_ERR_SYNCH_COMPLETE));
+                Assert.Equal(EStatus.SyncComplete, videos[0].Status);
+                Assert.Equal(300000, new FileInfo(Path.Combine(device, "p0.wmv")).Length);
+                Assert.Null(post(102, (int)ESynchError.SYNCH_ERR_NOT_ENOUGH_SPACE));
+                Assert.Equal(EStatus.PortableComplete, videos[2].Status);
+                Assert.False(File.Exists(Path.Combine(device, "p1.wmv")));
+            }
+            finally
+            {
+                SyncService.Stop();
+                Environment.SetEnvironmentVariable("RN_DEVICE_FOLDER", null);
+            }
+        }
     }
 }

@@ -30,8 +30,9 @@ namespace Welrano.RCPlugin.Venue
             view.Filter = delegate(object o) { return (((Video)o).TitleName ?? "").IndexOf(_Search.Text, StringComparison.CurrentCultureIgnoreCase) >= 0; };
             _List.ItemsSource = view;
             videos.CollectionChanged += delegate { NotifyPropertyChanged("NoSearchResult"); };
-            Dispatcher.ShutdownStarted += delegate { videos.Uninit(); };
+            Dispatcher.ShutdownStarted += delegate { videos.Uninit(); SyncService.Stop(); };
             videos.Init();
+            SyncService.Start(videos);
         }
 
         public static TaskUI GetTaskUI()
@@ -190,6 +191,7 @@ namespace Welrano.RCPlugin.Venue
         {
             Video v = SyncService.CurrentSyncVideo;
             SyncService.CurrentSyncVideo = null;
+            MediaManager.DeviceManager.SynchCancel();
             if (v != null)
                 v.UpdateStatusFromVideoFile(true);
         }
