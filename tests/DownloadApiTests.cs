@@ -25,6 +25,28 @@ namespace RNow.Tests
             }
         }
 
+        // Test-only: an empty sign-in reply for "empty", and download statuses recorded as they are
+        // handled, the first one slowly.
+        class SlowStatuses : DownloadService
+        {
+            public System.Collections.Generic.List<int> Statuses = new System.Collections.Generic.List<int>();
+            int calls;
+
+            public override SignInResponse signIn(string username, string password)
+            {
+                return username == "empty" ? null : base.signIn(username, password);
+            }
+
+            public override StandardResponse updateDownloadStatus(string user, int dqId, int status)
+            {
+                if (Interlocked.Increment(ref calls) == 1)
+                    Thread.Sleep(300);
+                lock (Statuses)
+                    Statuses.Add(status);
+                return base.updateDownloadStatus(user, dqId, status);
+            }
+        }
+
         readonly VenueServer.VenueServer server = new VenueServer.VenueServer();
         readonly string dir = Path.Combine(Path.GetTempPath(), "downloadapi-" + Guid.NewGuid().ToString("N"));
         readonly AuthenticationService auth = AuthenticationService.Instance;
@@ -73,6 +95,24 @@ namespace RNow.Tests
             Assert.Equal(0, auth.SignIn("ann", "pw"));
             Assert.True(auth.IsSignedIn);
             Assert.Empty(AuthenticationService.DownloadAPI.pollForDownloads().ContentItems);
+        }
+
+        [Fact]
+        public void EmptySignInReplyFailsAndDownloadStatusesReachTheServerInOrder()
+        {
+            SlowStatuses download = new SlowStatuses();
+            Start(download);
+            Assert.Equal(-1, auth.SignIn("empty", "pw"));
+            Assert.False(auth.IsSignedIn);
+
+            Assert.Equal(0, auth.CreateAccount("dee", "pw", "", "", "F", "", "dee@example.org"));
+            // Client and server share this process's pool: enough threads that neither waits for the other.
+            ThreadPool.SetMinThreads(8, 8);
+            AuthenticationService.UpdateStatusToServer(9, DownloadUpdateStatus.WatchAndDownload);
+            AuthenticationService.UpdateStatusToServer(9, DownloadUpdateStatus.DownloadFinished);
+            for (int i = 0; i < 50 && download.Statuses.Count < 2; i++)
+                Thread.Sleep(100);
+            Assert.Equal(new[] { (int)DownloadUpdateStatus.WatchAndDownload, (int)DownloadUpdateStatus.DownloadFinished }, download.Statuses);
         }
 
         [Fact]

@@ -98,9 +98,10 @@ namespace RNow.Tests
             Assert.Equal(0, removed);
 
             pages.Clear();
+            grants.Grant("pager", 150, "New", false);
             cache.StartRefreshVideoList();
             Assert.True(end.WaitOne(10000));
-            Assert.Equal(new[] { 0 }, pages);
+            Assert.Equal(new[] { 1 }, pages);
             Assert.Equal(1, cache.UpdateCount);
 
             auth.SignOut();
@@ -110,7 +111,7 @@ namespace RNow.Tests
             cache.StartRefreshVideoList();
             Assert.True(end.WaitOne(10000));
             Assert.Equal(new[] { 1 }, pages);
-            Assert.Equal(30, removed);
+            Assert.Equal(31, removed);
         }
 
         [Fact]

@@ -5,7 +5,7 @@ namespace Valletra.Venue
     using System;
     using System.Collections.Generic;
     using System.Net;
-    using System.Threading;
+    using System.Threading.Tasks;
     using Framework;
     using MediaManager;
     using SettingsAndPrefs;
@@ -36,6 +36,7 @@ namespace Valletra.Venue
         private static readonly AuthenticationService instance = new AuthenticationService();
         private static readonly DownloadAPIService downloadAPI = new DownloadAPIService();
         private bool isSignedIn;
+        private static Task statusSender = Task.FromResult(0);
 
         public event IsSignedInChangedEventHandler IsSignedInChanged;
 
@@ -133,23 +134,25 @@ namespace Valletra.Venue
         }
 
         /// <summary>
-        /// Tells the server how the download of queue entry dqId goes, off the caller's thread.
+        /// Tells the server how the download of queue entry dqId goes, off the caller's thread;
+        /// each status is sent after the ones made before it.
         /// </summary>
         public static void UpdateStatusToServer(int dqId, DownloadUpdateStatus status)
         {
             if (dqId == 0 || !instance.IsSignedIn)
                 return;
-            ThreadPool.QueueUserWorkItem(delegate
-            {
-                try
+            lock (downloadAPI)
+                statusSender = statusSender.ContinueWith(delegate
                 {
-                    downloadAPI.updateDownloadStatus(dqId, (int)status);
-                }
-                catch (Exception ex)
-                {
-                    Fail(ex);
-                }
-            });
+                    try
+                    {
+                        downloadAPI.updateDownloadStatus(dqId, (int)status);
+                    }
+                    catch (Exception ex)
+                    {
+                        Fail(ex);
+                    }
+                });
         }
 
         public void GetPortableByPass(int passId)
@@ -243,7 +246,7 @@ namespace Valletra.Venue
                 if (IsSignedInChanged != null)
                     IsSignedInChanged(this, new IsSignedInChangedEventArgs(signedIn));
             }
-            return response == null ? 0 : response.ResponseCode;
+            return response == null ? -1 : response.ResponseCode;
         }
 
         private static int Fail(Exception ex)

@@ -3,26 +3,50 @@ using System.Windows.Controls;
 namespace ixvevo.BRANEREX.UI.Controls
 {
     /// <summary>
-    /// Wraps the sealed PasswordBox so the password can be read and set as Text.
+    /// Text box that shows a mask character for each character typed and keeps the password as
+    /// Text. Seen as a TextBox (as the arrow-key navigator sees it), its text is the mask, which is
+    /// empty exactly when the password is.
     /// </summary>
-    public class CustomizedPasswordBox : UserControl
+    public class CustomizedPasswordBox : TextBox
     {
-        private PasswordBox box = new PasswordBox();
+        private string password = "";
+        private bool masking;
 
+        /// <summary>Undo would bring back mask characters as typed ones.</summary>
         public CustomizedPasswordBox()
         {
-            Content = box;
+            IsUndoEnabled = false;
         }
 
-        public string Text
+        public new string Text
         {
-            get { return box.Password; }
-            set { box.Password = value; }
+            get { return password; }
+            set
+            {
+                password = value ?? "";
+                Mask();
+            }
         }
 
-        public new bool Focus()
+        /// <summary>Each change of the shown text (typing, deleting, pasting) is applied to the password, then masked.</summary>
+        protected override void OnTextChanged(TextChangedEventArgs e)
         {
-            return box.Focus();
+            if (!masking)
+            {
+                foreach (TextChange change in e.Changes)
+                    password = password.Remove(change.Offset, change.RemovedLength).Insert(change.Offset, base.Text.Substring(change.Offset, change.AddedLength));
+                Mask();
+            }
+            base.OnTextChanged(e);
+        }
+
+        private void Mask()
+        {
+            int caret = CaretIndex;
+            masking = true;
+            base.Text = new string('\u25CF', password.Length);
+            masking = false;
+            CaretIndex = caret;
         }
     }
 }

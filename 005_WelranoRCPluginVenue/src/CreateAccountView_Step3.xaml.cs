@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Input;
 using Framework;
@@ -46,8 +48,26 @@ namespace Welrano.RCPlugin.Venue
             }
         }
 
+        /// <summary>
+        /// The expiry goes to the server as month and the year's last two digits, so the month must
+        /// be 01 to 12 and the year four digits; the error shows under the expiry.
+        /// </summary>
+        private bool Validate()
+        {
+            CreateAccountInfo info = this.DataContext as CreateAccountInfo;
+            Dictionary<string, string> errors = new Dictionary<string, string>();
+            if (!Regex.IsMatch(info.CCExpMonth ?? "", "^(0[1-9]|1[0-2])$") || !Regex.IsMatch(info.CCExpYear ?? "", @"^\d{4}$"))
+            {
+                errors.Add("CCExp", (string)this.TryFindResource("CreateAccount.Error_CCExp"));
+            }
+            info.Errors = errors;
+            return (errors.Count == 0);
+        }
+
         private void OnSubmit(object sender, RoutedEventArgs e)
         {
+            if (!Validate())
+                return;
             if (!StandaloneMode)
             {
                 CreateAccountView.SubmitCommand.Execute(1, this);

@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Navigation;
@@ -30,6 +31,11 @@ namespace Welrano.RCPlugin.Venue
         public EvbeTecStore()
         {
             _frame.NavigationUIVisibility = NavigationUIVisibility.Hidden;
+            // The main window's Back button (and Backspace) shows while the frame can go back.
+            _frame.Navigated += delegate
+            {
+                PluginCommands.ChangeBackVisibilityCommand.Execute(new ChangeBackVisibilityCommandArgs { Visibility = _frame.CanGoBack ? Visibility.Visible : Visibility.Collapsed }, this);
+            };
             Content = _frame;
             CommandBindings.Add(new CommandBinding(SelectCmd, cmdSelect_Executed));
             CommandBindings.Add(new CommandBinding(PurchaseCmd, cmdPurchase_Executed));
@@ -112,10 +118,7 @@ namespace Welrano.RCPlugin.Venue
 
         private void cmdPurchase_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            ShowPurchase(e.Parameter as PurchaseData);
+            _frame.Navigate(new ConfirmPurchaseView(e.Parameter as PurchaseData));
         }
-
-        /// <summary>The confirm-purchase page (EvbeTecStore.Purchase.cs, with the purchase pages).</summary>
-        partial void ShowPurchase(PurchaseData purchaseData);
     }
 }

@@ -957,8 +957,9 @@ namespace Welrano.RCPlugin.Venue
                 itemIndex = categoryList.Items.Add(item);
             }
 
-            categoryList.SelectedIndex = itemIndex;
+            // GenreID first: the selection handler then sees the search category and does not reload page 1.
             this.GenreID = _GenreID_Search;
+            categoryList.SelectedIndex = itemIndex;
         }
 
         /// <summary>

@@ -11,5 +11,6 @@ namespace SettingsAndPrefs
         public static string TermsOfServiceURL { get { return ConfigurationManager.AppSettings["TermsOfServiceURL"]; } }
         public static string UpdateLogosUrl { get { return ConfigurationManager.AppSettings["UpdateLogosUrl"]; } }
         public static string RCNUpdateURL { get { return ConfigurationManager.AppSettings["RCNUpdateURL"]; } }
+        public static string BoxArtURL { get { return ConfigurationManager.AppSettings["BoxArtURL"]; } }
     }
 }

@@ -23,6 +23,8 @@ namespace VenueServer
         List<Grant> grants = new List<Grant>();
         Dictionary<string, List<contentitem>> pollLists = new Dictionary<string, List<contentitem>>();
         int nextId = 1000;
+        /// <summary>The box-art prefix of every title here: the static files hold one picture, images/boxart/(size)/p(size).jpg.</summary>
+        const string BoxArt = "p";
 
         public string UserOf(string token)
         {
@@ -46,7 +48,7 @@ namespace VenueServer
             return signIn(username, password);
         }
 
-        public SignInResponse signIn(string username, string password)
+        public virtual SignInResponse signIn(string username, string password)
         {
             lock (this)
             {
@@ -116,7 +118,8 @@ namespace VenueServer
         {
             lock (this)
             {
-                List<Grant> mine = grants.Where(g => g.User == user).ToList();
+                // Newest first: a refresh stops at the first title it already knows.
+                List<Grant> mine = grants.Where(g => g.User == user).Reverse().ToList();
                 return new GetMyVideosResponse
                 {
                     TotalItems = mine.Count,
@@ -125,7 +128,7 @@ namespace VenueServer
                         PassID = g.PassID,
                         TitleID = g.TitleID,
                         TitleName = g.TitleName,
-                        BoxArtPrefix = g.TitleID.ToString(),
+                        BoxArtPrefix = BoxArt,
                         PurchaseType = g.Rent ? StreamAPIPurchaseType.rent : StreamAPIPurchaseType.Purchase,
                         AvailableProducts = new[] { new ProductListing { SkuID = g.SkuID, PurchaseType = g.Rent ? StreamAPIPurchaseType.rent : StreamAPIPurchaseType.buy, AvailableAssets = new[] { FileProfile.STANDARD } } }
                     }).ToArray()
@@ -175,7 +178,7 @@ namespace VenueServer
             return new ListDownloadsAwaitingDeliveryByDeviceResponse { ContentItems = new[] { Item(g, host, true) } };
         }
 
-        public StandardResponse updateDownloadStatus(string user, int dqId, int status)
+        public virtual StandardResponse updateDownloadStatus(string user, int dqId, int status)
         {
             lock (this)
             {
@@ -198,7 +201,7 @@ namespace VenueServer
 
         /// <summary>
         /// The download order of one file of a pass: media /media/t(titleid)[p].wmv, box art
-        /// /boxart/(titleid)_(size).jpg.
+        /// /images/boxart/(size)/(prefix)(size).jpg.
         /// </summary>
         static contentitem Item(Grant g, string host, bool portable)
         {
@@ -220,7 +223,7 @@ namespace VenueServer
                 {
                     titleid = g.TitleID,
                     metadata = new MetaDataInfo { titletype = "Movie", name = g.TitleName },
-                    files = new[] { new ImageInfo { url = string.Format("{0}/boxart/{1}_", host, g.TitleID), sx = "321.jpg" }, new ImageInfo { url = string.Format("{0}/boxart/{1}_", host, g.TitleID), sx = "95.jpg" } },
+                    files = new[] { new ImageInfo { url = host + "/images/boxart/321/" + BoxArt, sx = "321.jpg" }, new ImageInfo { url = host + "/images/boxart/95/" + BoxArt, sx = "95.jpg" } },
                     titlerules = new TitleRulesInfo { expiredate = "", browseexpiredate = "" }
                 }
             };

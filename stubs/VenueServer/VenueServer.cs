@@ -133,7 +133,8 @@ namespace VenueServer
             Reply(ctx, 200, w =>
             {
                 w.WriteStartElement(op.LocalName + "Response", Ns);
-                Serializer(op.LocalName, result.GetType()).Serialize(w, result);
+                if (result != null)
+                    Serializer(op.LocalName, result.GetType()).Serialize(w, result);
                 w.WriteEndElement();
             });
         }

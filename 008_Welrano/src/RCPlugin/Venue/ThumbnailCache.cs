@@ -37,7 +37,7 @@ namespace Welrano.RCPlugin.Venue
         /// </summary>
         Timer timer = new Timer();
         public delegate void ThumbnailReadyEventHandler(int titleID, string path);
-        const String THUMB_NAIL_URL_ALT = "http://www.cinemanow.com/images/boxart/175/{0}175.jpg";
+        static readonly String THUMB_NAIL_URL_ALT = SettingsAndPrefs.UrlRedirectSettings.BoxArtURL + "175/{0}175.jpg";
         /// <summary>
         /// The folder is created up front. The timer is only wired and set to five seconds here,
         /// and it starts on the first BeginLoadLocal that finds its image not ready.
