@@ -37,7 +37,9 @@ namespace Welrano.RCPlugin.Venue
         /// </summary>
         Timer timer = new Timer();
         public delegate void ThumbnailReadyEventHandler(int titleID, string path);
-        static readonly String THUMB_NAIL_URL_ALT = SettingsAndPrefs.UrlRedirectSettings.BoxArtURL + "175/{0}175.jpg";
+        /// <summary>The box-art addresses ({0}: the box-art prefix), also for ThumbnailCacheVenue and VideoListCache.</summary>
+        internal static readonly String THUMB_NAIL_URL = SettingsAndPrefs.UrlRedirectSettings.BoxArtURL + "321/{0}321.jpg";
+        internal static readonly String THUMB_NAIL_URL_ALT = SettingsAndPrefs.UrlRedirectSettings.BoxArtURL + "175/{0}175.jpg";
         /// <summary>
         /// The folder is created up front. The timer is only wired and set to five seconds here,
         /// and it starts on the first BeginLoadLocal that finds its image not ready.

@@ -35,13 +35,13 @@ namespace Welrano.RCPlugin.Venue
         /// The {0} is filled with mTitle.BoxArtPrefix. DownloadFailed also compares the formatted
         /// string against the failed URI to decide whether a fallback is still due.
         /// </summary>
-        public static readonly string THUMB_NAIL_URL = UrlRedirectSettings.BoxArtURL + "321/{0}321.jpg";
+        public static readonly string THUMB_NAIL_URL = ThumbnailCache.THUMB_NAIL_URL;
         /// <summary>
         /// Used only after the primary URL fails: when DownloadThumbnail finds no file afterwards,
         /// or from DownloadFailed. A failure on this URL ends the chain, because it no longer
         /// matches the primary string.
         /// </summary>
-        public static readonly string THUMB_NAIL_URL_ALT = UrlRedirectSettings.BoxArtURL + "175/{0}175.jpg";
+        public static readonly string THUMB_NAIL_URL_ALT = ThumbnailCache.THUMB_NAIL_URL_ALT;
         /// <summary>
         /// When this is null, every SetThumbnail, SetServerThumbnail and DownloadThumbnail call
         /// returns without doing anything. TitleID names the cache file and BoxArtPrefix fills the

@@ -212,7 +212,7 @@ namespace Welrano.RCPlugin.Venue
         CloudVideo Convert(TitleListingPurchased title)
         {
             CloudVideo cv = new CloudVideo();
-            cv.ThumbnailPath = string.Format(SettingsAndPrefs.UrlRedirectSettings.BoxArtURL + "321/{0}321.jpg", title.BoxArtPrefix);
+            cv.ThumbnailPath = string.Format(ThumbnailCache.THUMB_NAIL_URL, title.BoxArtPrefix);
             cv.TitleName = System.Web.HttpUtility.HtmlDecode(title.TitleName);
             cv.MPAARating = title.MPAARating;
             cv.TitleID = title.TitleID;
