@@ -167,6 +167,9 @@ namespace RNow.Tests
                     Video video = videos.Single(v => v.PassID == 110);
                     Service.StartDownload(id);
                     LibraryTests.Pump(() => video.Status == EStatus.Downloading && video.Percent > 0 && video.Percent < 100);
+                    // The title behind it has not started: queued at 0 %, not paused.
+                    Video queued = videos.Single(v => v.PassID == 111);
+                    Assert.Equal(Tuple.Create(EStatus.DownloadQueued, 0), Tuple.Create(queued.Status, queued.Percent));
                     Service.StopDownload();
                     LibraryTests.Pump(() => video.Status == EStatus.DownloadPaused);
                     System.ComponentModel.ComponentResourceManager res = new System.ComponentModel.ComponentResourceManager(typeof(TrayIcon.TrayIcon));

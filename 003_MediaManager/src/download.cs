@@ -33,7 +33,7 @@ namespace MediaManager
         STARTED = 36,
         STOPPPING = 37,
         // Names the other parts use; the last four are states of their own.
-        PAUSING = PAUSED, Downloaded = COMPLETE, Downloading = DOWNLOADING, Stop = PAUSED,
+        PAUSING = PENDING, Downloaded = COMPLETE, Downloading = DOWNLOADING, Stop = PAUSED,
         DLD_INPROGRESS = DOWNLOADING, DLD_COMPLETE = COMPLETE, DLD_PAUSED = PAUSED, DLD_ENQUEUED = PENDING,
         DLD_DELETED = CANCELLED_BY_USER_REQUEST, DLD_INVALIDSOMETHING = UNKNOWN_STATE, Queued = PENDING, Complete = COMPLETE,
         DLD_NONE = 38, DLD_BLOCKED = 39, Error = 40, Waiting = 41

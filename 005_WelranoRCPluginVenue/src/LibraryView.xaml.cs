@@ -932,8 +932,8 @@ namespace Welrano.RCPlugin.Venue
         }
 
         /// <summary>
-        /// Adds the search-results entry to the category list if it is not there. Selecting it sets
-        /// GenreID to the search id, and SelectionChanged then reloads from the cache.
+        /// Adds the search-results entry to the category list if it is not there, sets GenreID to the
+        /// search id and then selects the entry, so SelectionChanged finds the id unchanged and reloads nothing.
         /// </summary>
         void SwitchToSearchResultsCategory()
         {
@@ -957,7 +957,6 @@ namespace Welrano.RCPlugin.Venue
                 itemIndex = categoryList.Items.Add(item);
             }
 
-            // GenreID first: the selection handler then sees the search category and does not reload page 1.
             this.GenreID = _GenreID_Search;
             categoryList.SelectedIndex = itemIndex;
         }

@@ -5,8 +5,7 @@ namespace Welrano.RCPlugin.Venue
 {
     /// <summary>
     /// The plug-in PluginMgr.FindPlugins finds in VenuePlugin.dll: the "Venue" tasks under the keys
-    /// the main window selects. A key whose screen class is not written yet is kept out of the task
-    /// list until it is, so the host treats it as an unknown key.
+    /// the main window selects.
     /// </summary>
     public class VenueTaskPlugin : Plugin
     {
@@ -34,8 +33,6 @@ namespace Welrano.RCPlugin.Venue
 
         private void AddTask(Task task, string key, string displayName, string subCategoryKey, Type taskUIType)
         {
-            if (taskUIType == null)
-                return;
             task.Key = key;
             task.DisplayName = displayName;
             task.Category = "Venue";

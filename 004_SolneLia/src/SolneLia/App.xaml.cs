@@ -132,8 +132,8 @@ namespace SolneLia
         private const string venuePlayerKey = "73F095FE-9A44-4c6a-837F-BAFB27F1070B";
         private const string venueTVShowKey = "E3AAF5C4-0D5F-4566-9EF8-271D0860B752";
         /// <summary>
-        /// True for -play and on TouchSmart. In that mode StartApp skips the EULA check, the splash
-        /// window and both update checks.
+        /// True for -play and on TouchSmart. In that mode StartApp still runs the EULA check but skips
+        /// the splash window and both update checks.
         /// </summary>
         private bool m_bQuickLaunch = false;        // Quick-Launch mode
         /// <summary>

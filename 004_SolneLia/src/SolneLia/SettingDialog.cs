@@ -282,7 +282,7 @@ namespace SolneLia
 
         /// <summary>
         /// Requests a licence only for content that has none on this PC. It returns the number
-        /// newly obtained, or -1 at the first refused request.
+        /// newly obtained, and failed requests are not counted.
         /// </summary>
         private int AuthorizeMachine()
         {
@@ -297,8 +297,6 @@ namespace SolneLia
                     {
                         if (MediaManager.LicenseManager.GetLicense(content.ContentID))
                             ++iLicensesAuthorized;
-                        else
-                            return -1;
                     }
                }
            }

@@ -571,6 +571,7 @@ namespace Welrano.RCPlugin.Venue
                 }
                 if (status == MediaManager.EDownloadStatus.DLD_INPROGRESS ||
                     status == MediaManager.EDownloadStatus.DLD_BLOCKED ||
+                    status == MediaManager.EDownloadStatus.DLD_ENQUEUED ||
                     status == MediaManager.EDownloadStatus.DLD_PAUSED)
                 {
                     percent = (int)downloadItem.PercentComplete;
@@ -952,6 +953,7 @@ namespace Welrano.RCPlugin.Venue
                                 status = downloadItem.DownloadState;
                                 if (status == MediaManager.EDownloadStatus.DLD_INPROGRESS ||
                                     status == MediaManager.EDownloadStatus.DLD_BLOCKED ||
+                                    status == MediaManager.EDownloadStatus.DLD_ENQUEUED ||
                                     status == MediaManager.EDownloadStatus.DLD_PAUSED)
                                 {
                                     percent = (int)downloadItem.PercentComplete;
