@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Valletra.Venue.CNDownloadAPI;
 using Welrano.RCPlugin.Venue.CNBrowseAPI;
@@ -18,10 +16,7 @@ namespace RNow.Tests
 
         public BrowseTests()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = DownloadApiTests.FreePort();
             server.Start(port, Path.GetTempPath());
             browse.Url = string.Format("http://127.0.0.1:{0}/api/RealTimeBrowse.asmx", port);
             browse.DeviceSettingsValue = new DeviceSettings();

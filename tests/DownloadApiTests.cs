@@ -51,12 +51,19 @@ namespace RNow.Tests
         readonly string dir = Path.Combine(Path.GetTempPath(), "downloadapi-" + Guid.NewGuid().ToString("N"));
         readonly AuthenticationService auth = AuthenticationService.Instance;
 
-        void Start(DownloadService download)
+        internal static int FreePort()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
+            return port;
+        }
+
+        // Starts the stand-in server on a free port with this download service and points the client at it.
+        internal static void StartServer(VenueServer.VenueServer server, string dir, DownloadService download)
+        {
+            int port = FreePort();
             Directory.CreateDirectory(Path.Combine(dir, "media"));
             server.Download = download;
             server.Start(port, dir);
@@ -79,7 +86,7 @@ namespace RNow.Tests
         [Fact]
         public void SignInAcceptsOnlyAccountsMadeThroughCreateAccount()
         {
-            Start(new DownloadService());
+            StartServer(server, dir, new DownloadService());
             bool? changed = null;
             auth.IsSignedInChanged += (o, e) => changed = e.NewValue;
 
@@ -101,7 +108,7 @@ namespace RNow.Tests
         public void EmptySignInReplyFailsAndDownloadStatusesReachTheServerInOrder()
         {
             SlowStatuses download = new SlowStatuses();
-            Start(download);
+            StartServer(server, dir, download);
             Assert.Equal(-1, auth.SignIn("empty", "pw"));
             Assert.False(auth.IsSignedIn);
 
@@ -118,7 +125,7 @@ namespace RNow.Tests
         [Fact]
         public void PurchaseAnswersUnpaidAndStartsNoDownload()
         {
-            Start(new DownloadService());
+            StartServer(server, dir, new DownloadService());
             Assert.Equal(0, auth.CreateAccount("bob", "pw", "", "", "M", "", "bob@example.org"));
 
             BillingInfo billing;
@@ -135,7 +142,7 @@ namespace RNow.Tests
         [Fact]
         public void PolledPaidRentalIsStoredInTheLibraryAndDownloaded()
         {
-            Start(new PaidDownloads());
+            StartServer(server, dir, new PaidDownloads());
             byte[] media = Enumerable.Range(0, 100000).Select(i => (byte)i).ToArray();
             File.WriteAllBytes(Path.Combine(dir, "media", "t77.wmv"), media);
             ContentManager.MediaLoc = Path.Combine(dir, "library");

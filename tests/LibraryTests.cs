@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Threading;
 using MediaManager;
@@ -35,14 +33,7 @@ namespace RNow.Tests
 
         public LibraryTests()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Directory.CreateDirectory(Path.Combine(dir, "media"));
-            server.Download = grants;
-            server.Start(port, dir);
-            AuthenticationService.DownloadAPI.Url = string.Format("http://127.0.0.1:{0}/api/DownloadAPI.asmx", port);
+            DownloadApiTests.StartServer(server, dir, grants);
             SettingsAndPrefs.Settings.ApplicationDataPath = dir;
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Xml;
@@ -31,22 +30,13 @@ namespace RNow.Tests
         static MediaServiceTests()
         {
             HttpListener listener = new HttpListener();
-            listener.Prefixes.Add(Url = string.Format("http://127.0.0.1:{0}/", FreePort()));
+            listener.Prefixes.Add(Url = string.Format("http://127.0.0.1:{0}/", DownloadApiTests.FreePort()));
             listener.Start();
             new Thread(() => { while (true) { HttpListenerContext c = listener.GetContext(); ThreadPool.QueueUserWorkItem(o => Serve(c)); } }) { IsBackground = true }.Start();
             Service.DownloadUpdate += e => { lock (Updates) Updates.Add(new KeyValuePair<string, EDownloadStatus>(e.Item.ContentId, e.Item.DownloadState)); };
             Service.MessageUpdate += (type, file) => { lock (Messages) Messages.Add(file); };
             Service.Start(Dir + @"\media", Dir + @"\data\content.xml", Dir + @"\data\pass.xml", Dir + @"\data\metadata\", Dir + @"\data\metadata\res");
             StartCount = Service.GetAllContent().Length;
-        }
-
-        static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
 
         static void Serve(HttpListenerContext c)
@@ -286,7 +276,7 @@ namespace RNow.Tests
         [Fact]
         public void UnreachableUrlIsReportedAsMessage()
         {
-            string id = Queue(109, string.Format("http://127.0.0.1:{0}/t109.wmv", FreePort()), EPurchaseType.Buy, 0);
+            string id = Queue(109, string.Format("http://127.0.0.1:{0}/t109.wmv", DownloadApiTests.FreePort()), EPurchaseType.Buy, 0);
             try
             {
                 Service.StartDownload(id);

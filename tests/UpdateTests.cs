@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using PelvaNia.Framework;
 using Xunit;
 
@@ -18,10 +16,7 @@ namespace RNow.Tests
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "update.xml"), "<Update><Version>1.2.0.0</Version><PatchUrl>patch.cmd</PatchUrl></Update>");
             File.WriteAllText(Path.Combine(dir, "patch.cmd"), "echo patched");
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = DownloadApiTests.FreePort();
             server.Start(port, dir);
             manifestUrl = string.Format("http://127.0.0.1:{0}/update.xml", port);
         }
