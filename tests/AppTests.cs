@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using SettingsAndPrefs;
 using SolneLia;
+using Welrano.RCPlugin.Venue;
 using Xunit;
 
 namespace RNow.Tests
@@ -26,6 +27,13 @@ namespace RNow.Tests
             Assert.False(File.Exists(old));
             Assert.True(File.Exists(recent));
             File.Delete(recent);
+        }
+
+        [Fact]
+        public void MessageTextBetweenTwoLinksBecomesItsOwnRun()
+        {
+            string a = "<Hyperlink NavigateUri='a'>x</Hyperlink>", b = "<Hyperlink NavigateUri='b'>y</Hyperlink>";
+            Assert.Equal(a + "<Run xml:space='preserve'> or </Run>" + b, TextFormatter.WrapInlines(a + " or " + b));
         }
 
         [Fact]

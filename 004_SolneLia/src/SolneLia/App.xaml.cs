@@ -76,10 +76,10 @@ namespace SolneLia
 
             string LanguageSrcResourceName;
             // ENU keeps the base text; any other code merges a per-language dictionary, e.g.
-            // Language "DEU" gives "/<assembly full name>;component/Resources/Text_DEU.xaml".
+            // Language "DEU" gives "/<assembly name>;component/Resources/Text_DEU.xaml".
             if (0 != StringComparer.CurrentCultureIgnoreCase.Compare("ENU", Application.Current.Resources["Language"]))
             {
-                LanguageSrcResourceName = string.Format("/{0};component/Resources/Text_{1}.xaml", GetType().Assembly.FullName, Application.Current.Resources["Language"]);
+                LanguageSrcResourceName = string.Format("/{0};component/Resources/Text_{1}.xaml", GetType().Assembly.GetName().Name, Application.Current.Resources["Language"]);
                 // A missing or broken language dictionary is only logged, and the app keeps
                 // running on the base ENU text.
                 try

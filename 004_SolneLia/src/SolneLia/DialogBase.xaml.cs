@@ -23,11 +23,11 @@ namespace SolneLia
             // locales other than en_us load string resources
             if (Application.Current != null && StringComparer.CurrentCultureIgnoreCase.Compare("ENU", Application.Current.Resources["Language"]) != 0)
             {
-                // The pack URI names the assembly by its full name and picks Text_<Language>.xaml,
+                // The pack URI names the assembly by its short name and picks Text_<Language>.xaml,
                 // so a language code with no matching resource file throws here and lands in the
                 // catch below.
                 string uriString = String.Format(System.Globalization.CultureInfo.CurrentCulture,"/{0};component/Resources/Text_{1}.xaml",
-                        this.GetType().Assembly.FullName,
+                        this.GetType().Assembly.GetName().Name,
                     Application.Current.Resources["Language"]);
                 // A missing or bad resource must not stop the dialog from opening; it falls back
                 // to the English text in the XAML.

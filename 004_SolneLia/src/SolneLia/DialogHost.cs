@@ -8,6 +8,7 @@ using Drawing = System.Drawing;
 namespace SolneLia {
   public class DialogHost : HwndHost {
     private Border content;
+    private HwndSource source;
     private const int WS_CHILD = 0x40000000;
     private const int WS_VISIBLE = 0x10000000;
 
@@ -38,7 +39,7 @@ namespace SolneLia {
     protected override HandleRef BuildWindowCore(HandleRef hwndParent) {
       // The hosted content lives in its own HwndSource created as a visible child of the parent
       // handle; WS_CHILD is required for HwndHost to accept the window.
-      var source = new HwndSource(new HwndSourceParameters() {
+      source = new HwndSource(new HwndSourceParameters() {
         WindowStyle = WS_VISIBLE | WS_CHILD,
         UsesPerPixelOpacity = true,
         ParentWindow = hwndParent.Handle
@@ -56,6 +57,7 @@ namespace SolneLia {
 
     //------------------------------------------
     protected override void DestroyWindowCore(HandleRef hwnd) {
+      source.Dispose();
     }
 
   }

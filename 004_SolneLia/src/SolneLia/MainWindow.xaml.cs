@@ -62,7 +62,7 @@ namespace SolneLia {
         [StructLayout(LayoutKind.Sequential)]
         private struct COPYDATASTRUCT
         {
-            public uint dwData;
+            public UIntPtr dwData;
             public Int32 cbData;
             public IntPtr lpData;
         }

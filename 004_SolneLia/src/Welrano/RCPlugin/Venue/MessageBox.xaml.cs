@@ -34,6 +34,7 @@ namespace Welrano.RCPlugin.Venue
         /// dispatcher.
         /// </summary>
         private delegate bool MessageBoxDelegate(string title, bool showCancel, string okBtnText, string cancelBtnText, bool showLogo, bool showOption, bool showCheckBox, string checkBoxText, params string[] msgTexts);
+        private delegate bool MessageBoxExDelegate(string title, bool showCancel, string okBtnText, string cancelBtnText, CancelButtonDirection cancelBtnDirection, bool isCancelButtonAsDefault, bool isCancelButtonAsCancel, bool showLogo, bool showOption, bool showCheckBox, string checkBoxText, params string[] msgTexts);
 
         /// <summary>
         /// Maps a hyperlink's Name to a custom click handler; links with no entry open their
@@ -82,7 +83,7 @@ namespace Welrano.RCPlugin.Venue
             if (StringComparer.CurrentCultureIgnoreCase.Compare("ENU", System.Windows.Application.Current.Resources["Language"]) != 0)
             {
                 string resourceLocation = String.Format("/{0};component/Resources/Text_{1}.xaml",
-                                                        GetType().Assembly.FullName,
+                                                        GetType().Assembly.GetName().Name,
                                                         System.Windows.Application.Current.Resources["Language"]);
                 // A missing or bad language dictionary is logged and the dialog falls back to the
                 // built-in text.
@@ -350,9 +351,8 @@ namespace Welrano.RCPlugin.Venue
             Boolean showOption = false;
             Boolean showCheckBox = false;
             string checkBoxText = "";
-            // CurrentDispatcher belongs to the calling thread, so this check is true and Show runs
-            // directly.
-            if (System.Windows.Threading.Dispatcher.CurrentDispatcher.CheckAccess())
+            // On the application's UI thread Show runs directly; any other thread marshals to it.
+            if (System.Windows.Application.Current.Dispatcher.CheckAccess())
             {
                 return Show(title, showCancel, okBtnText, cancelBtnText, showLogo,
                             showOption, showCheckBox, checkBoxText, msgTexts);
@@ -364,7 +364,7 @@ namespace Welrano.RCPlugin.Venue
                 showCancel, okBtnText, cancelBtnText, showLogo, showOption, showCheckBox, checkBoxText, msgTexts
             };
             // SystemIdle delays the call until the dispatcher has nothing else queued.
-            object res = System.Windows.Threading.Dispatcher.CurrentDispatcher.Invoke(
+            object res = System.Windows.Application.Current.Dispatcher.Invoke(
                         DispatcherPriority.SystemIdle, new MessageBoxDelegate(Show), title, arguments);
             return Convert.ToBoolean(res);
         }
@@ -386,7 +386,7 @@ namespace Welrano.RCPlugin.Venue
             Boolean showOption = false;
             Boolean showCheckBox = false;
             string checkBoxText = "";
-            if (System.Windows.Threading.Dispatcher.CurrentDispatcher.CheckAccess())
+            if (System.Windows.Application.Current.Dispatcher.CheckAccess())
             {
                 return Show(title, showCancel, okBtnText, cancelBtnText, showLogo, 
                             showOption, showCheckBox, checkBoxText, msgTexts);
@@ -396,7 +396,7 @@ namespace Welrano.RCPlugin.Venue
             { 
                 showCancel, okBtnText, cancelBtnText, showLogo, showOption, showCheckBox, checkBoxText, msgTexts
             };
-            object res = System.Windows.Threading.Dispatcher.CurrentDispatcher.Invoke(
+            object res = System.Windows.Application.Current.Dispatcher.Invoke(
                         DispatcherPriority.SystemIdle, new MessageBoxDelegate(Show), title, arguments);
             return Convert.ToBoolean(res);
         }
@@ -424,7 +424,7 @@ namespace Welrano.RCPlugin.Venue
             Boolean showOption = false;
             Boolean showCheckBox = false;
             string checkBoxText = "";
-            if (System.Windows.Threading.Dispatcher.CurrentDispatcher.CheckAccess())
+            if (System.Windows.Application.Current.Dispatcher.CheckAccess())
             {
                 // Only this overload uses the Show that handles button direction, default and
                 // cancel flags.
@@ -432,14 +432,13 @@ namespace Welrano.RCPlugin.Venue
                             isCancelButtonAsCancel, showLogo, showOption, showCheckBox, checkBoxText, msgTexts);
             }
 
-            // This array has the longer Show's shape, while the delegate built below has the
-            // shorter one.
+            // This array and the delegate built below have the longer Show's shape.
             object[] arguments = new object[] 
             { 
                 showCancel, okBtnText, cancelBtnText, cancelBtnDirection, isCancelButtonAsDefault, isCancelButtonAsCancel, showLogo, showOption, showCheckBox, checkBoxText, msgTexts
             };
-            object res = System.Windows.Threading.Dispatcher.CurrentDispatcher.Invoke(
-                        DispatcherPriority.SystemIdle, new MessageBoxDelegate(Show), title, arguments);
+            object res = System.Windows.Application.Current.Dispatcher.Invoke(
+                        DispatcherPriority.SystemIdle, new MessageBoxExDelegate(Show), title, arguments);
             return Convert.ToBoolean(res);
         }
 
@@ -460,7 +459,7 @@ namespace Welrano.RCPlugin.Venue
             Boolean showOption = false;
             Boolean showCheckBox = false;
             string checkBoxText = "";
-            if (System.Windows.Threading.Dispatcher.CurrentDispatcher.CheckAccess())
+            if (System.Windows.Application.Current.Dispatcher.CheckAccess())
             {
                 return Show(title, showCancel, okBtnText, cancelBtnText, showLogo,
                             showOption, showCheckBox, checkBoxText, msgTexts);
@@ -470,7 +469,7 @@ namespace Welrano.RCPlugin.Venue
             { 
                 showCancel, okBtnText, cancelBtnText, showLogo, showOption, showCheckBox, checkBoxText, msgTexts
             };
-            object res = System.Windows.Threading.Dispatcher.CurrentDispatcher.Invoke(
+            object res = System.Windows.Application.Current.Dispatcher.Invoke(
                         DispatcherPriority.SystemIdle, new MessageBoxDelegate(Show), title, arguments);
             return Convert.ToBoolean(res);
         }
@@ -493,7 +492,7 @@ namespace Welrano.RCPlugin.Venue
         {
             Boolean showCheckBox = false;
             string checkBoxText = "";
-            if (System.Windows.Threading.Dispatcher.CurrentDispatcher.CheckAccess())
+            if (System.Windows.Application.Current.Dispatcher.CheckAccess())
             {
                 return Show(title, showCancel, okBtnText, cancelBtnText, showLogo,
                             showOption, showCheckBox, checkBoxText, msgTexts);
@@ -503,7 +502,7 @@ namespace Welrano.RCPlugin.Venue
             { 
                 showCancel, okBtnText, cancelBtnText, showLogo, showOption, showCheckBox, checkBoxText, msgTexts
             };
-            object res = System.Windows.Threading.Dispatcher.CurrentDispatcher.Invoke(
+            object res = System.Windows.Application.Current.Dispatcher.Invoke(
                         DispatcherPriority.SystemIdle, new MessageBoxDelegate(Show), title, arguments);
             return Convert.ToBoolean(res);
         }
@@ -527,7 +526,7 @@ namespace Welrano.RCPlugin.Venue
         /// <returns></returns>
         public static bool ShowEx(string title, bool showCancel, string okBtnText, string cancelBtnText, bool showLogo, bool showOption, bool showCheckBox, string checkBoxText, params string[] msgTexts)
         {
-            if (System.Windows.Threading.Dispatcher.CurrentDispatcher.CheckAccess())
+            if (System.Windows.Application.Current.Dispatcher.CheckAccess())
             {
                 return Show(title, showCancel, okBtnText, cancelBtnText, showLogo,
                             showOption, showCheckBox, checkBoxText, msgTexts);
@@ -537,7 +536,7 @@ namespace Welrano.RCPlugin.Venue
             { 
                 showCancel, okBtnText, cancelBtnText, showLogo, showOption, showCheckBox, checkBoxText, msgTexts
             };
-            object res = System.Windows.Threading.Dispatcher.CurrentDispatcher.Invoke(
+            object res = System.Windows.Application.Current.Dispatcher.Invoke(
                         DispatcherPriority.SystemIdle, new MessageBoxDelegate(Show), title, arguments);
             return Convert.ToBoolean(res);
         }

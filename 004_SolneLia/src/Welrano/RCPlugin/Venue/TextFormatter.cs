@@ -47,9 +47,9 @@ namespace Welrano.RCPlugin.Venue
 
         public static string WrapInlines(string str)
         {
-            // Matches a pair of matching tags with optional quoted attributes; the content is
-            // lazy, so the nearest closing tag wins.
-            Regex regex = new Regex(@"<(?<tag>\w+)\s*(\s+(.+='.+'))*>(.*?)</\k<tag>>");
+            // Matches a pair of matching tags with optional quoted attributes; the attributes and
+            // the content are lazy, so the nearest closing tag wins.
+            Regex regex = new Regex(@"<(?<tag>\w+)\s*(\s+(.+?='.+?'))*>(.*?)</\k<tag>>");
             string newstr = "";
             MatchCollection matches = regex.Matches(str);
             int index = 0;
