@@ -185,6 +185,27 @@ namespace RNow.Tests
         }
 
         [Fact]
+        public void DownloaderRunsAgainAndIsCancelledFromAnotherThread()
+        {
+            // Run twice on one instance (a retry), from a URL with a query and no saved name.
+            string folder = Path.Combine(Dir, "downloader");
+            HttpDownloader download = new HttpDownloader(folder, Url + "d.wmv?k=1");
+            int percent = 0;
+            download.OnDownloadProgressChanged += p => percent = p.Percentage;
+            download.DoDownload();
+            download.DoDownload();
+            Assert.Equal(Tuple.Create(Path.Combine(folder, "d.wmv"), 100), Tuple.Create(download.FileLocation, percent));
+            Assert.Equal(Media, File.ReadAllBytes(download.FileLocation));
+
+            HttpDownloader cancelled = new HttpDownloader(folder, Url + "c.wmv");
+            bool failed = false;
+            cancelled.OnDownloadError += e => failed = true;
+            cancelled.OnDownloadProgressChanged += p => { Thread t = new Thread(() => cancelled.CancelDownload()); t.Start(); t.Join(); };
+            cancelled.DoDownload();
+            Assert.False(failed || File.Exists(cancelled.FileLocation));
+        }
+
+        [Fact]
         public void DeletedTitleLeavesLibraryPassAndDisk()
         {
             string id = Queue(103, Url + "t103.wmv", EPurchaseType.Buy, 0);

@@ -231,9 +231,7 @@ namespace MediaManager
             {                
                 return null;
             }            
-            // The free byte count is narrowed to int, so values above int.MaxValue (about 2 GB) do
-            // not fit and wrap.
-            return new PortableDeviceInfo(deviceName, (int)nFreeBytes);
+            return new PortableDeviceInfo(deviceName, nFreeBytes);
         }
 
         private int GetProgress()

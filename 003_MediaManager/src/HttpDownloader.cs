@@ -75,8 +75,9 @@ namespace MediaManager
             try
             {
                 // With no saved name set, the file is named after the text following the last
-                // slash of the URL.
-                string tmp_savedfilename = (savedFileName.Equals("")) ? url.Substring(url.LastIndexOf("/") + 1) : savedFileName;
+                // slash of the URL, without its query.
+                string tmp_savedfilename = (savedFileName.Equals("")) ? Path.GetFileName(url.Split('?')[0]) : savedFileName;
+                downloaded = 0;
 
                 request = (HttpWebRequest)WebRequest.Create(url);
                 response = (HttpWebResponse)request.GetResponse();
@@ -124,7 +125,7 @@ namespace MediaManager
                     //Write to the file
                     fileStream.Write(bytes, 0, tmp_size);
 
-                    if (OnDownloadProgressChanged != null)
+                    if (OnDownloadProgressChanged != null && length > 0)
                     {
                         // Percentage example: 2048 of 8192 bytes gives 25.
                         OnDownloadProgressChanged(new DownloadProgressInfo((int)(((float)downloaded / (float)length) * 100.0f)));
@@ -162,6 +163,15 @@ namespace MediaManager
                 {
                     OnDownloadError(ErrorType.LocationReadOnly);
                 }
+            }
+            catch (ObjectDisposedException)
+            {
+                // CancelDownload on another thread closed the file or web stream under the loop.
+                if (!isCancelDownload) throw;
+            }
+            catch (IOException)
+            {
+                if (!isCancelDownload) throw;
             }
             catch (WebException)
             {

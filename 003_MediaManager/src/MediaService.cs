@@ -96,9 +96,10 @@ namespace MediaManager
 
             // Subscribers are told after the queue has been adjusted, so a handler that reads
             // queue state sees the updated queue.
-            if (mContentUpdate != null)
+            ContentUpdateEventHanlder handler = mContentUpdate;
+            if (handler != null)
             {
-                mContentUpdate(content, action);
+                handler(content, action);
             }
         }
 
@@ -106,9 +107,10 @@ namespace MediaManager
         {
             // Listeners hear about every state change, including ones this handler acts on below,
             // before any follow-up action runs.
-            if (mDownloadUpdate != null)
+            DownloadUpdateEventHandler handler = mDownloadUpdate;
+            if (handler != null)
             {
-                mDownloadUpdate(e);
+                handler(e);
             }
             
             // After a completed item is marked as downloaded, StartDownload is called so the queue
@@ -144,9 +146,10 @@ namespace MediaManager
 
         void mDownloadManager_MessageUpdate(EMessageType type, string file)
         {
-            if (mMessageUpdate != null)
+            MessageUpdateEventHandler handler = mMessageUpdate;
+            if (handler != null)
             {
-                mMessageUpdate(type, file);
+                handler(type, file);
             }
         }
 

@@ -6,9 +6,9 @@ namespace MediaManager
     public class PortableDeviceInfo
     {
         public string Name;
-        public int FreeSize;
+        public long FreeSize;
 
-        public PortableDeviceInfo(string name, int freeSize)
+        public PortableDeviceInfo(string name, long freeSize)
         {
             Name = name;
             FreeSize = freeSize;
