@@ -71,7 +71,7 @@ namespace RNow.Tests
         }
 
         [Fact]
-        public void MyVideosArePagedThenKnownTitlesStopARefreshAndMissingOnesAreRemoved()
+        public void MyVideosArePagedThenKnownTitlesStopARefreshAndMissingOnesAreRemovedButNotOnAFailedPage()
         {
             Assert.Equal(0, auth.CreateAccount("pager", "pw", "", "", "F", "", "pager@example.org"));
             for (int i = 0; i < 30; i++)
@@ -103,6 +103,12 @@ namespace RNow.Tests
             Assert.True(end.WaitOne(10000));
             Assert.Equal(new[] { 1 }, pages);
             Assert.Equal(31, removed);
+
+            server.Stop();
+            removed = -1;
+            cache.StartRefreshVideoList();
+            Assert.True(end.WaitOne(10000));
+            Assert.Equal(-1, removed);
         }
 
         [Fact]

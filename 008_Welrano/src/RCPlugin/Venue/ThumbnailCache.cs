@@ -161,8 +161,17 @@ namespace Welrano.RCPlugin.Venue
                     // The saved name must match LocalPath so that LocalThumbnailIsReady and
                     // BeginLoadCloud find the file.
                     download.SavedFileName = titleId.ToString() + ".jpg";
-                    download.IgnoreWhenFileExist = true;
-                    download.DoDownload();
+                    // A file here does not decode (checked above), so it is replaced.
+                    download.IgnoreWhenFileExist = false;
+                    try
+                    {
+                        download.DoDownload();
+                    }
+                    catch (Exception e)
+                    {
+                        UTrace.TraceOut.Error("Failed to download the thumbnail of cloud videos, error: {0}", e);
+                        download.CancelDownload();
+                    }
                     // The fallback is tried only when the first download left no decodable file.
                     if (LocalThumbnailIsReady(path))
                         return;
@@ -172,7 +181,7 @@ namespace Welrano.RCPlugin.Venue
                     UTrace.TraceOut.Info("Downloading thumbnail for cloud video: {0}", alt);
                     download = new HttpDownload(localDir(), alt);
                     download.SavedFileName = titleId.ToString() + ".jpg";
-                    download.IgnoreWhenFileExist = true;
+                    download.IgnoreWhenFileExist = false;
                     download.DoDownload();
                 }
                 catch (Exception e)

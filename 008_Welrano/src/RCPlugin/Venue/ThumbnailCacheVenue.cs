@@ -160,7 +160,7 @@ namespace Welrano.RCPlugin.Venue
 
         /// <summary>
         /// Skips the cache entirely. DownloadCompleted still writes the bitmap to the cache if no
-        /// file is there yet.
+        /// usable file is there yet.
         /// </summary>
         public void SetServerThumbnail(MovieItem item)
         {
@@ -257,6 +257,9 @@ namespace Welrano.RCPlugin.Venue
                         thumbnailBitmapImage.CacheOption = BitmapCacheOption.None;
                         thumbnailBitmapImage.UriSource = new Uri(url);
                         thumbnailBitmapImage.EndInit();
+                        // A bitmap taken from the image cache is not downloaded, so no DownloadCompleted follows.
+                        if (!thumbnailBitmapImage.IsDownloading)
+                            DownloadCompleted(thumbnailBitmapImage, EventArgs.Empty);
                     }
                     catch (Exception exceptionInfo)
                     {
@@ -288,6 +291,9 @@ namespace Welrano.RCPlugin.Venue
                         thumbnailBitmapImage.CacheOption = BitmapCacheOption.None;
                         thumbnailBitmapImage.UriSource = new Uri(url);
                         thumbnailBitmapImage.EndInit();
+                        // A bitmap taken from the image cache is not downloaded, so no DownloadCompleted follows.
+                        if (!thumbnailBitmapImage.IsDownloading)
+                            DownloadCompleted(thumbnailBitmapImage, EventArgs.Empty);
                     }
                     catch (Exception exceptionInfo)
                     {
@@ -300,9 +306,10 @@ namespace Welrano.RCPlugin.Venue
         }
 
         /// <summary>
-        /// Raised on the dispatcher thread once the bytes have loaded. It sets every recorded
-        /// target, creates the cache folder if needed and saves the bitmap unless a file is already
-        /// present, so a cached file is never overwritten here.
+        /// Raised on the dispatcher thread once the bytes have loaded (or called by bindServerImage
+        /// for a bitmap from the image cache). It sets every recorded target, creates the cache
+        /// folder if needed and saves the bitmap unless a file that decodes is already present, so
+        /// only an unusable cached file is overwritten here.
         /// </summary>
         private void DownloadCompleted(Object sender, EventArgs e)
         {
@@ -323,7 +330,7 @@ namespace Welrano.RCPlugin.Venue
                     CommonUtility.CreateDirectory(localDir());
                 }
 
-                if (!isLocalThumbnailExist(LocalThumbnailPath()))
+                if (!localThumbnailIsReady(LocalThumbnailPath()))
                 {
                     JpegBitmapEncoder encoder = new JpegBitmapEncoder();
                     // Gives the same string as LocalThumbnailPath, because localDir already ends

@@ -133,7 +133,7 @@ namespace Welrano.RCPlugin.Venue
                 if (oldVal != value)
                 {
                     if (ExpirationChanged != null)
-                        ExpirationChanged(this, Expired);
+                        ExpirationChanged(this, value < DateTime.Now);
                 }
 
                 // Setting ExpireTime always recomputes Expired against the local clock, which in

@@ -81,6 +81,7 @@ namespace Welrano.RCPlugin.Venue
             int pageSize = 25;
             int totalItems = 25;
             List<TitleListingPurchased> untitles = new List<TitleListingPurchased>();
+            bool complete = true;
             if (VideoListUpdateBegin != null) VideoListUpdateBegin(null, null);
 
             // load all purchased titles first
@@ -104,15 +105,18 @@ namespace Welrano.RCPlugin.Venue
                 {
                     TraceOut.Error(e);
                     // An exception stops paging, and the titles gathered so far still go on to
-                    // thumbnails and UpdateList.
+                    // thumbnails; the list is incomplete, so nothing is removed and the pass is
+                    // not a full scan.
+                    complete = false;
                     break;
                 }
               
             DownloadThumbnails();
-            UpdateList(untitles.ToArray());
+            if (complete)
+                UpdateList(untitles.ToArray());
 
             if (VideoListUpdateEnd != null) VideoListUpdateEnd(null, null);
-            _fullScan = true;
+            _fullScan = _fullScan || complete;
             _IsRefreshingVideoList = false;
         }
 
@@ -122,15 +126,16 @@ namespace Welrano.RCPlugin.Venue
                 return;
 
             // The worker is a background thread, so it does not keep the process alive, and it
-            // runs below normal priority.
+            // runs below normal priority. It walks a copy, since the refresh goes on changing videos.
+            List<CloudVideo> titles = new List<CloudVideo>(videos.Values);
             Thread t = new Thread(delegate()
             {
                 try
                 {
                     ThumbnailCache cache = new ThumbnailCache();
-                    foreach (KeyValuePair<int, CloudVideo> kvp in videos)
+                    foreach (CloudVideo title in titles)
                     {
-                        cache.DownloadThumbnail(kvp.Value.TitleID, kvp.Value.ThumbnailPath);
+                        cache.DownloadThumbnail(title.TitleID, title.ThumbnailPath);
                     }
 
                 }

@@ -309,9 +309,9 @@ namespace Welrano.RCPlugin.Venue
                 string strInterval = System.Configuration.ConfigurationManager.AppSettings["RefreshMyVideos"];
                 if (!(String.IsNullOrEmpty(strInterval)))
                 {
-                    // If parsing fails, TryParse sets interval to 0, and assigning 0 to a WinForms
-                    // timer interval throws.
-                    Int32.TryParse(strInterval, out interval);
+                    // A value that does not parse keeps the default.
+                    if (!Int32.TryParse(strInterval, out interval))
+                        interval = 600000;
                 }
             }
             catch (System.Configuration.ConfigurationErrorsException)
@@ -356,11 +356,11 @@ namespace Welrano.RCPlugin.Venue
             // no new video is notified for the first time after launching
             if (cache.UpdateCount > 1 && added != null && added.Length > 0)
             {
-                // Runs on the cache's thread. The lookup reads Items, which the dispatcher may be
-                // changing at the same time.
+                // Runs on the cache's thread, so the lookup of Items is done on the dispatcher,
+                // which changes them.
                 foreach (var video in added)
                 {
-                    if (FindByPassID(video.PassID) == null)
+                    if (dispatcher.Invoke(DispatcherPriority.Normal, new DispatcherOperationCallback(delegate { return FindByPassID(video.PassID); }), null) == null)
                     {
                         NotifyNewVideo(video.TitleName);
                     }
@@ -437,9 +437,8 @@ namespace Welrano.RCPlugin.Venue
                                 foreach (var deletedOne in removed)
                                 {
                                     video = FindByPassID(deletedOne.PassID);
-                                    // A removed PassID that is not in the list makes video null
-                                    // here.
-                                    if (!video.IsLocal)
+                                    // A removed PassID that is not in the list has nothing to remove.
+                                    if (video != null && !video.IsLocal)
                                         Remove(video);
                                 }
                             }
