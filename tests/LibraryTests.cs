@@ -187,5 +187,20 @@ namespace RNow.Tests
                 Environment.SetEnvironmentVariable("RN_DEVICE_FOLDER", null);
             }
         }
+
+        [Fact]
+        public void BurnLocationOnADriveNotPresentHasNoRoom()
+        {
+            SettingsAndPrefs.RegTool.SetRegistryValue(Microsoft.Win32.RegistryHive.CurrentUser, SettingsAndPrefs.Settings.RegistryKeyPath, "BurnRightHDlocation", @"Q:\", Microsoft.Win32.RegistryValueKind.String);
+            try
+            {
+                float required = 1;
+                Assert.False(ValsavanDriveInfoManager.CheckDiskSpace(ref required));
+            }
+            finally
+            {
+                SettingsAndPrefs.RegTool.SetRegistryValue(Microsoft.Win32.RegistryHive.CurrentUser, SettingsAndPrefs.Settings.RegistryKeyPath, "BurnRightHDlocation", "", Microsoft.Win32.RegistryValueKind.String);
+            }
+        }
     }
 }

@@ -170,7 +170,7 @@ namespace AxWMPLib
 
         void IWMPControls.pause()
         {
-            if (state == WMPPlayState.wmppsPlaying || state == WMPPlayState.wmppsScanForward || state == WMPPlayState.wmppsReverseScanning)
+            if (state == WMPPlayState.wmppsPlaying || state == WMPPlayState.wmppsScanForward || state == WMPPlayState.wmppsScanReverse)
                 SetState(WMPPlayState.wmppsPaused);
         }
 
@@ -196,7 +196,7 @@ namespace AxWMPLib
 
         void IWMPControls.fastReverse()
         {
-            SetLoadedState(WMPPlayState.wmppsReverseScanning);
+            SetLoadedState(WMPPlayState.wmppsScanReverse);
         }
 
         double IWMPMedia.duration

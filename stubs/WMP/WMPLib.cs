@@ -9,7 +9,7 @@ namespace WMPLib
         wmppsPaused = 2,
         wmppsPlaying = 3,
         wmppsScanForward = 4,
-        wmppsReverseScanning = 5,
+        wmppsScanReverse = 5,
         wmppsReady = 10
     }
 

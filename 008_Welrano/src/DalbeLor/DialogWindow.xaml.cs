@@ -58,7 +58,7 @@ namespace Welrano.DalbeLor
             {
                 string localizeResource = String.Format(
                     "/{0};component/Resources/Text_{1}.xaml",
-                    GetType().Assembly.FullName, 
+                    GetType().Assembly.GetName().Name, 
                     Application.Current.Resources["Language"] );
 
                 // A missing or broken language file is only traced; the dialog still opens with
@@ -351,6 +351,7 @@ string xamlTextBlock = @"<TextBlock xmlns='http://schemas.microsoft.com/winfx/20
                 if (checkEvent != null)
                     checkEvent(this);
             }
+            base.OnClosed(e);
         }
 
         /// <summary>

@@ -140,9 +140,9 @@ namespace Welrano.CinePlayer.DalbeLor
 			// Set the offset of the element.
 			if (ABRepeatDragging != null)
 				if (b.Name.Equals("StartButton"))
-					ABRepeatDragging.Invoke(pointX / ActualWidth * total);
+					ABRepeatDragging.Invoke(Canvas.GetLeft(StartButton) / ActualWidth * total);
 				else
-					ABRepeatDragging.Invoke(Canvas.GetLeft(CurrentButton)/(ActualWidth-CurrentButton.ActualWidth) * Total);
+					ABRepeatDragging.Invoke(Canvas.GetLeft(CurrentButton) / ActualWidth * Total);
 
 			
 		}
@@ -164,7 +164,7 @@ namespace Welrano.CinePlayer.DalbeLor
 			if (DragOver != null)
 			{
 				if (b.Name.Equals("CurrentButton"))
-					DragOver.Invoke(ButtonID.Current, (Canvas.GetLeft(CurrentButton) /(ActualWidth-CurrentButton.ActualWidth)) * Total);
+					DragOver.Invoke(ButtonID.Current, (Canvas.GetLeft(CurrentButton) / ActualWidth) * Total);
 				else if (b.Name.Equals("StartButton"))
 					DragOver.Invoke(ButtonID.Start, (Canvas.GetLeft(StartButton) / ActualWidth) * Total);
 				else if (b.Name.Equals("EndButton"))
@@ -225,9 +225,8 @@ namespace Welrano.CinePlayer.DalbeLor
 			// With no total the value-to-pixel ratio is undefined, so nothing moves.
 			if (total == 0)
 				return;
-			// With both A-B markers hidden, no marker or playhead position changes, including the
-			// playhead.
-			if ((StartButton.Visibility == Visibility.Hidden) && (EndButton.Visibility == Visibility.Hidden))
+			// With both A-B markers hidden, the markers do not move; the playhead still does.
+			if (btn != CurrentButton && (StartButton.Visibility == Visibility.Hidden) && (EndButton.Visibility == Visibility.Hidden))
 				return;
 			// Maps a time value to a pixel left. With total 100 and width 500, a value of 20 gives
 			// a left of 100.
@@ -251,6 +250,7 @@ namespace Welrano.CinePlayer.DalbeLor
 						else
 						{
 							Canvas.SetLeft(CurrentButton, offset);
+							currentValue = newValue;
 							Canvas.SetLeft(btn, offset);
 							startValue = newValue;
 						}
@@ -311,6 +311,7 @@ namespace Welrano.CinePlayer.DalbeLor
 						{
 							Canvas.SetLeft(btn, offset);
 							Canvas.SetLeft(CurrentButton, offset - 30);
+							currentValue = ((offset - 30) / ActualWidth) * total;
 							endValue = newValue;
 						}
 						break;

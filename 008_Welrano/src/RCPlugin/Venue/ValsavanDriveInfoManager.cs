@@ -110,9 +110,8 @@ namespace Welrano.RCPlugin.Venue
 
             foreach (FixedDrive tmpDriveInfo in ValsavanDriveInfoManager.DriveList)
             {
-                // Matches the root directory name such as "C:\", not DriveName, and is
-                // case-sensitive.
-                if (tmpDriveInfo.RootDirectory.Equals(driveName))
+                // Matches the root directory name such as "C:\", not DriveName, in any letter case.
+                if (tmpDriveInfo.RootDirectory.Equals(driveName, StringComparison.OrdinalIgnoreCase))
                     return tmpDriveInfo;
             }
             return null;
@@ -153,8 +152,10 @@ namespace Welrano.RCPlugin.Venue
             spaceRequired += Settings.RequiredSpaceFor1Disc;
             spaceRequired = (spaceRequired > fmin ? spaceRequired : fmin);
 
-            // Strictly greater: free space equal to the requirement fails. A burn location with no
-            // matching drive leaves driveInfo null and throws here.
+            // A burn location with no matching drive has no room.
+            if (driveInfo == null)
+                return false;
+            // Strictly greater: free space equal to the requirement fails.
             result = driveInfo.TotalFreeSpaceGB > spaceRequired;
 
             UTrace.TraceOut.Info("ValsavanDriveInfoManager::CheckDiskSpace(), available space: {0:F2}, required space {1:F2}", driveInfo.TotalFreeSpaceGB, spaceRequired);

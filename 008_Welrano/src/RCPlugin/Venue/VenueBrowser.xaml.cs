@@ -251,9 +251,12 @@ namespace Welrano.RCPlugin.Venue
         private void OnNavRefresh(object sender, RoutedEventArgs e)
         {
             string refreshUrl = string.Empty;
-            // On the offline page, refresh returns to the last real page instead of reloading the
-            // error page.
-            if (_Browser.Url != new Uri(InternetNotConnectedPage) )
+            // Before any page has loaded, with no page given on activation, there is nothing to refresh.
+            if (_Browser.Url == null && _Browser.LastUrl == null)
+                return;
+            // On the offline page, or before the first page has loaded, refresh returns to the last
+            // real page instead of reloading the error page.
+            if (_Browser.Url != null && _Browser.Url != new Uri(InternetNotConnectedPage) )
             {
                 refreshUrl = _Browser.Url.ToString();
                 _Browser.LastUrl = _Browser.Url;

@@ -325,10 +325,10 @@ namespace Welrano.RCPlugin.Venue
         private void OnNavRefresh(object sender, System.Windows.RoutedEventArgs e)
         {
             string url = string.Empty;
-            // On the offline page the current Url is the local file, so refresh goes back to the
-            // last real store page instead; any other page is remembered in LastUrl first so a
-            // later offline refresh can return to it.
-            if (_Browser.Url != new Uri(InternetNotConnectedPage))
+            // On the offline page the current Url is the local file, and before the first page has
+            // loaded it is null, so refresh goes back to the last real store page instead; any
+            // other page is remembered in LastUrl first so a later offline refresh can return to it.
+            if (_Browser.Url != null && _Browser.Url != new Uri(InternetNotConnectedPage))
             {
                 url = _Browser.Url.ToString();
                 _Browser.LastUrl = _Browser.Url;

@@ -64,8 +64,8 @@ namespace Welrano.RCPlugin.WMP
             _player = player;
             PrepareContextMenu();
             UIModetimer = new System.Windows.Forms.Timer();
-            // UIModetimer is created with a 100 ms interval but is not started in this class; once
-            // running, its tick resets the UI mode and stops it.
+            // UIModetimer runs at 100 ms from a switch into or out of full screen until its tick
+            // resets the UI mode and stops it.
             UIModetimer.Interval = 100;
             UIModetimer.Tick += new EventHandler(SetUIModeToNormal_Tick);
             hideControllerTimer = new System.Windows.Forms.Timer();
@@ -255,7 +255,7 @@ namespace Welrano.RCPlugin.WMP
         {
             // Pressing Rewind again while reverse scanning goes back to normal play; any other
             // state starts reverse scanning. Fast forward below works the same way.
-            if (WMPPlayState.wmppsReverseScanning != _player.playState)
+            if (WMPPlayState.wmppsScanReverse != _player.playState)
             {
                 _player.Ctlcontrols.fastReverse();
                 return;
@@ -291,8 +291,6 @@ namespace Welrano.RCPlugin.WMP
 
         private void FullScreen_Click(object sender, EventArgs e)
         {
-            // Only bFullScreen changes here; the actual switch is left to whatever watches that
-            // flag.
             if (isFullScreen())
             {
                 setToNormal();
@@ -482,6 +480,8 @@ namespace Welrano.RCPlugin.WMP
             if (_player != null)
             {
                 bFullScreen = true;
+                _player.fullScreen = true;
+                UIModetimer.Start();
             }
         }
 
@@ -490,6 +490,7 @@ namespace Welrano.RCPlugin.WMP
             if (_player != null)
             {
                 bFullScreen = false;
+                UIModetimer.Start();
             }
         }
 

@@ -151,7 +151,7 @@ namespace VenuePlugin
 
         /// <summary>
         /// A-B repeat on or off; off hides and clears the A and B marks. It starts on, as the marks
-        /// are shown, because with both marks hidden the seek bar no longer moves its playhead.
+        /// are shown.
         /// </summary>
         private void OnRepeat(object sender, RoutedEventArgs e)
         {

@@ -184,9 +184,7 @@ namespace Welrano.RCPlugin.Venue.Utils
         public static void Error(UTrace.UTrace.ETraceInfo eLogInfo, string format, params object[] arg)
         {
             RvUTrace.Write(String.Format(format, arg));
-            // Unlike its Error overloads, this sends the message to the trace library at Info
-            // level while the file copy is still written.
-            UTrace.UTrace.TraceOut.Info(eLogInfo, format, arg);
+            UTrace.UTrace.TraceOut.Error(eLogInfo, format, arg);
         }
 
 
