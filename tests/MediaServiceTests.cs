@@ -69,7 +69,7 @@ namespace RNow.Tests
         }
 
         // Stores a title the way AuthenticationService.StartDownload does; the pass id is the title id.
-        static string Queue(int titleId, string url, EPurchaseType type, int daysSinceDownload)
+        static string Queue(int titleId, string url, EPurchaseType type, int daysSinceDownload, int bitrate = 1500)
         {
             string id = Guid.NewGuid().ToString();
             Service.InsertPass(new Pass { PassId = titleId, AmtofUnits = 48, Unit = "h", PurchaseType = type, AutoDelete = 1,
@@ -77,7 +77,7 @@ namespace RNow.Tests
             Service.InsertMetadata(new Metadata { TitleId = titleId, TitleName = "Film", ImageFiles = new List<Metadata.ImgFile>(),
                 TitleRule = new Metadata.TitleRules { ExpireDate = DateTime.MaxValue } });
             Service.InsertContent(new Content { ContentID = id, FileName = "t" + titleId + ".wmv", PassID = titleId, TitleID = titleId,
-                Bitrate = 1500, Device = EDevice.Premium, DLInfo = new Content.DownloadInfo { Url = url } });
+                Bitrate = bitrate, Device = EDevice.Premium, DLInfo = new Content.DownloadInfo { Url = url } });
             return id;
         }
 
@@ -219,6 +219,23 @@ namespace RNow.Tests
             Assert.Null(Service.GetMetadata(103));
             Assert.False(Directory.Exists(folder));
             Assert.DoesNotContain("p103", File.ReadAllText(ContentManager.PassLocation));
+
+            // Two bitrates on one pass: the pass and the metadata go with the last of them.
+            string a = Queue(112, Url + "t112.wmv", EPurchaseType.Buy, 0), b = Queue(112, Url + "t112.wmv", EPurchaseType.Buy, 0, 700);
+            Service.DeleteContent(a);
+            Service.DeleteContent(b);
+            Assert.DoesNotContain("p112", File.ReadAllText(ContentManager.PassLocation));
+            Assert.Null(Service.GetMetadata(112));
+        }
+
+        [Fact]
+        public void TitleWhosePassIsNotStoredIsStillQueued()
+        {
+            string id = Guid.NewGuid().ToString();
+            Service.InsertContent(new Content { ContentID = id, FileName = "t114.wmv", PassID = 114, TitleID = 114,
+                DLInfo = new Content.DownloadInfo { Url = Url + "t114.wmv" } });
+            Assert.NotNull(Service.GetDownloadItem(id));
+            Service.DeleteContent(id);
         }
 
         [Fact]
@@ -239,8 +256,13 @@ namespace RNow.Tests
             Directory.CreateDirectory(old);
             File.WriteAllText(FileOf(id), "part");
             string dest = Path.Combine(Dir, "moved");
+            // A finished title stays where it is, and so does a same-named folder at the destination.
+            ContentManager.MarkContentAsDownloaded(Queue(113, Url + "t113.wmv", EPurchaseType.Buy, 0));
+            Directory.CreateDirectory(Path.Combine(dest, "t113"));
+            File.WriteAllText(Path.Combine(dest, "t113", "keep"), "");
 
             Service.SetMediaLocation(dest);
+            Assert.True(File.Exists(Path.Combine(dest, "t113", "keep")));
             Assert.Equal(dest, Service.GetMediaLocation());
             Assert.Equal(Path.Combine(dest, "t106"), Service.GetContent(id).FilePath);
             Assert.Equal("part", File.ReadAllText(FileOf(id)));
@@ -253,7 +275,7 @@ namespace RNow.Tests
             string old = Path.Combine(Dir, "old"), id = Guid.NewGuid().ToString();
             Directory.CreateDirectory(Path.Combine(old, "metadata"));
             File.WriteAllText(Path.Combine(old, "content.xml"), string.Format("<ContentLib><Content><f{0}><video><filename>t107.wmv</filename>" +
-                "<path>{1}</path><id>{0}</id><pid>107</pid><bitrate>1500</bitrate><device>1</device><titleid>107</titleid></video></f{0}></Content></ContentLib>", id, old));
+                "<path>{1}</path><id>{0}</id><pid>107</pid><bitrate>1500</bitrate><device>1</device><titleid>107</titleid></video><alt><titleid>107</titleid></alt></f{0}></Content></ContentLib>", id, old));
             File.WriteAllText(Path.Combine(old, "pass.xml"), string.Format("<PassLib><p107 pid=\"107\"><type>2</type>" +
                 "<s{0} skuid=\"1\" dqid=\"2\"><downloaded>{1}</downloaded></s{0}></p107></PassLib>", id, DateTime.Now));
             File.WriteAllText(Path.Combine(old, "metadata", "107"), "<title><metadata><name>Old &amp;amp; New</name></metadata></title>");
@@ -262,6 +284,7 @@ namespace RNow.Tests
             WaitFor(() => Service.GetMetadata(107) != null);
             Assert.Equal("Old & New", Service.GetMetadata(107).TitleName);
             Assert.Equal(EPurchaseType.Buy, Service.GetContent(id).PurchaseType);
+            Assert.Single(Service.GetAllContent(), c => c.ContentID == id);
         }
 
         [Fact]
@@ -273,12 +296,13 @@ namespace RNow.Tests
         }
 
         [Fact]
-        public void MissingOrCorruptContentXmlGivesEmptyLibrary()
+        public void MissingOrCorruptLibraryFilesAreSkipped()
         {
-            string saved = ContentManager.ContentLocation;
+            string saved = ContentManager.ContentLocation, pass = ContentManager.PassLocation, meta = ContentManager.MetadataLocation;
+            string other = Path.Combine(Dir, "other");
             try
             {
-                ContentManager.ContentLocation = Path.Combine(Path.Combine(Dir, "other"), "content.xml");
+                ContentManager.ContentLocation = Path.Combine(other, "content.xml");
                 Service.LoadAllMedia();
                 Assert.Empty(Service.GetAllContent());
                 Assert.Contains("<Content", File.ReadAllText(ContentManager.ContentLocation));
@@ -286,10 +310,23 @@ namespace RNow.Tests
                 File.WriteAllText(ContentManager.ContentLocation, "<ContentLib><Cont");
                 Service.LoadAllMedia();
                 Assert.Empty(Service.GetAllContent());
+
+                // Each of two titles reads the corrupt pass and metadata files, and skips them.
+                ContentManager.PassLocation = Path.Combine(other, "pass.xml");
+                ContentManager.MetadataLocation = other;
+                File.WriteAllText(ContentManager.PassLocation, "<PassLib><p1");
+                File.WriteAllText(Path.Combine(other, "1"), "<title><meta");
+                File.WriteAllText(ContentManager.ContentLocation, "<ContentLib><Content><fa><video><id>a</id><pid>1</pid><titleid>1</titleid></video></fa>" +
+                    "<fb><video><id>b</id><pid>1</pid><titleid>1</titleid></video></fb></Content></ContentLib>");
+                Service.LoadAllMedia();
+                Assert.Equal(2, Service.GetAllContent().Length);
+                Assert.Null(Service.GetMetadata(1));
             }
             finally
             {
                 ContentManager.ContentLocation = saved;
+                ContentManager.PassLocation = pass;
+                ContentManager.MetadataLocation = meta;
                 Service.LoadAllMedia();
             }
         }

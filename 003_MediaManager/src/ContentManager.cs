@@ -102,7 +102,7 @@ namespace MediaManager
         public static void LoadAllContent()
         {
             XmlDocument rootElement = new XmlDocument();
-            Stream stream;
+            Stream stream = null;
 
             try
             {
@@ -133,6 +133,11 @@ namespace MediaManager
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                if (stream != null)
+                    stream.Close();
             }
 
             var contents = new List<Content>();
@@ -177,7 +182,7 @@ namespace MediaManager
                         {
                             c.PassExpire = DateTime.MaxValue;
                         }
-                        c.DateAdded = getDateAddedFromPass(c.PassID);
+                        c.DateAdded = getDateAddedFromPass(c.PassID, c.ContentID);
                         c.BrowseExpireDate = getBrowseExpiredDateFromPass(c.PassID);
                         c.ViewingPeriod = getViewingPeriodInHoursFromPass(c.PassID);
                         c.AssertType = ELicenseType.DRM;
@@ -252,7 +257,7 @@ namespace MediaManager
             }
 
             XmlDocument rootElement = new XmlDocument();
-            Stream stream;
+            Stream stream = null;
 
             try
             {
@@ -273,6 +278,11 @@ namespace MediaManager
             }
             catch (FileNotFoundException)
             {
+            }
+            finally
+            {
+                if (stream != null)
+                    stream.Close();
             }
 
             var node = rootElement.SelectSingleNode(string.Format("PassLib/p{0}", passid));
@@ -486,7 +496,7 @@ namespace MediaManager
         static Metadata getMetadata(int titleid)
         {
             XmlDocument rootElement = new XmlDocument();
-            Stream stream;
+            Stream stream = null;
 
             try
             {
@@ -508,6 +518,11 @@ namespace MediaManager
             }
             catch (FileNotFoundException)
             {
+            }
+            finally
+            {
+                if (stream != null)
+                    stream.Close();
             }
 
             // A file that failed to parse leaves an empty document, which gives no metadata.
@@ -693,7 +708,7 @@ namespace MediaManager
             return parseDateTime(strDateTime);
         }
 
-        static DateTime getDateAddedFromPass(int passid)
+        static DateTime getDateAddedFromPass(int passid, string contentid)
         {
             string strDateTime = "";
             if (mPasses == null || mPasses.Count == 0)
@@ -703,7 +718,7 @@ namespace MediaManager
 
             foreach (Pass p in mPasses)
             {
-                if (p.PassId == passid)
+                if (p.PassId == passid && (p.Sku == null || p.Sku.ContentId == contentid))
                 {
                     // A pass without a SKU gives no date (MaxValue).
                     strDateTime = p.Sku != null ? p.Sku.Downloaded.ToString() : "";
@@ -1175,8 +1190,7 @@ namespace MediaManager
                 // The entry is reloaded before the pass lookup so the pass exists in memory, then
                 // written to the pass file.
                 LoadAllContent();
-                // GetPassByContentId may return null here. InsertPass then fails inside its try
-                // and is logged.
+                // GetPassByContentId may return null here. InsertPass then returns false.
                 InsertPass(GetPassByContentId(content.ContentID));
 
                 if (m_PlayStateChangedEvent != null)
@@ -1213,6 +1227,9 @@ namespace MediaManager
 
         public static bool InsertPass(Pass pass)
         {
+            if (pass == null)
+                return false;
+
             XmlDocument doc = null;
             Stream stream = null;
 
@@ -1647,7 +1664,8 @@ namespace MediaManager
                 else
                 {
                     // With more than one content on the pass, only this content's SKU child is
-                    // removed. Pass fields and the other SKUs stay.
+                    // removed, and its pass leaves memory. Pass fields and the other SKUs stay.
+                    mPasses.Remove(GetPassByContentId(contentid));
                     if (pNode.ChildNodes.Count > 1)
                     {
                         XmlNode sNode = pNode.SelectSingleNode(string.Format("s{0}", contentid));
@@ -2066,21 +2084,22 @@ namespace MediaManager
 
                     var destElemDir = Path.Combine(destDir, srcElemDir.Name);
                     // A folder that is already at the destination is skipped. Any other folder
-                    // with the same name at the destination is deleted before the move.
+                    // with the same name at the destination is deleted before an unfinished
+                    // download is moved there.
                     if (content.FilePath == destElemDir)
                     {
                         // No need to move
                         continue;
                     }
 
-                    if (Directory.Exists(destElemDir))
+                    if (content.DLInfo != null && Directory.Exists(destElemDir))
                     {
                         Directory.Delete(destElemDir, true);
                     }
 
                     // Only entries whose download is unfinished (DLInfo set) are moved or recorded
-                    // in the new location. Others are skipped after the destination clean-up
-                    // above.
+                    // in the new location. Others are skipped, and the clean-up above leaves
+                    // their destination alone.
                     if (content.DLInfo == null)
                     {
                         continue;

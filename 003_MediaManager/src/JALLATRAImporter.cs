@@ -77,10 +77,9 @@ namespace MediaManager
                                 if (existingContents == null || existingContents.Count == 0)
                                 {
                                     titleids.Add(titleid);
-                                    // The outer entry node is queued, so one entry can be queued
-                                    // more than once if several of its children carry an unknown
-                                    // titleid.
-                                    ImportNodes.Add(node);
+                                    // The outer entry node is queued once, even if several of its
+                                    // children carry an unknown titleid.
+                                    if (!ImportNodes.Contains(node)) ImportNodes.Add(node);
                                     // The break only leaves the loop over this child's elements;
                                     // remaining children of the same entry are still scanned.
                                     break;
