@@ -61,5 +61,13 @@ namespace RNow.Tests
             MediaManagerSettings.DeleteExpiredRentals = original;
             MediaManagerSettings.Save();
         }
+
+        [Fact]
+        public void RegToolMissingValueWithNullDefaultAndDeleteOfMissingValue()
+        {
+            string key = Settings.RegistryKeyPath + @"\RegToolTest";
+            Assert.Equal("", RegTool.GetStringValue(RegistryHive.CurrentUser, key, "Missing", null));
+            RegTool.DeleteRegistryValue(RegistryHive.CurrentUser, key, "Missing");
+        }
     }
 }

@@ -1,7 +1,8 @@
 /*
  * Trims the current process's working set through the Win32 SetProcessWorkingSetSize call.
- * RestoreMemory passes fixed sizes of 100 and 100. FlushMemory first waits for queued finalizers,
- * then passes -1 for both sizes. Both methods do nothing on platforms other than Win32NT.
+ * RestoreMemory passes fixed sizes of 100 and 100. FlushMemory first collects garbage and waits
+ * for queued finalizers, then passes -1 for both sizes. Both methods do nothing on platforms other
+ * than Win32NT.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -21,7 +22,7 @@ namespace ixvevo.BRANEREX.UI.Controls {
         /// <param name="max">application最大使用内存</param>
         /// <returns>bool类型</returns>
         [DllImport("kernel32.dll")]
-        public static extern bool SetProcessWorkingSetSize(IntPtr proc, int min, int max);
+        public static extern bool SetProcessWorkingSetSize(IntPtr proc, IntPtr min, IntPtr max);
 
         /// <summary>
         /// 还原内存
@@ -31,7 +32,7 @@ namespace ixvevo.BRANEREX.UI.Controls {
                 // 将应用程序相应工作集的最大值和最小值设置为指定值。
                 // application：设置工作集大小的进程句柄。 如果句柄为空，则指定当前进程。
                 // 后面参数一般为100，100
-                SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, 100, 100);
+                SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, (IntPtr)100, (IntPtr)100);
 
             }
         }
@@ -41,13 +42,14 @@ namespace ixvevo.BRANEREX.UI.Controls {
         /// 释放内存，回收垃圾，释放被不使用的Dll文件
         /// </summary>
         public static void FlushMemory() {
-            // Blocks until finalizers that are already queued have run, so any memory they release
-            // is gone before the working set is trimmed.
+            // Collects, then blocks until the finalizers it queued have run, so any memory they
+            // release is gone before the working set is trimmed.
+            GC.Collect();
             GC.WaitForPendingFinalizers();
             if (Environment.OSVersion.Platform == PlatformID.Win32NT) { // 只有Win系列支持该方法
                 // Passing -1 as both minimum and maximum asks Windows to remove as many pages as
                 // it can from the working set; they are paged back in when next touched.
-                SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, -1, -1);
+                SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, (IntPtr)(-1), (IntPtr)(-1));
             }
         }
         #endregion 内存管理FlushMemory()

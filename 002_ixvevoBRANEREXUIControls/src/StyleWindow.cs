@@ -331,12 +331,10 @@ namespace ixvevo.BRANEREX.UI.Controls {
             AddMouseDownEventHandlerToUIElement("PART_SizeSouthEastLine", (s, e) => DragSize(SizeDirection.SouthEast));
             AddMouseDownEventHandlerToUIElement("PART_SizeSouthWestLine", (s, e) => DragSize(SizeDirection.SouthWest));
 
-            // The 20-unit growth happens only when ApplyTemplate reports that it built new
-            // visuals; for example, 400x300 becomes 420x320.
-            if (ApplyTemplate()) {
-                Width += ControlTemplateOuterShadowSize;
-                Height += ControlTemplateOuterShadowSize;
-            }
+            // The window grows by the 20-unit shadow once its template is applied; for example,
+            // 400x300 becomes 420x320.
+            Width += ControlTemplateOuterShadowSize;
+            Height += ControlTemplateOuterShadowSize;
         }
 
         private void AddMouseDownEventHandlerToUIElement(string uiElementName, MouseButtonEventHandler action) {

@@ -46,11 +46,12 @@ namespace SettingsAndPrefs
                 sRegPath = "";
             if (sKeyName == null)
                 sKeyName = "";
+            RegistryKey oRegistryKey = null;
             try
             {
                 // Opening writable first and creating only on null lets an existing key keep its
                 // other values; CreateSubKey also opens the key writable.
-                RegistryKey oRegistryKey = RegistryRoot(hive).OpenSubKey(sRegPath, true);
+                oRegistryKey = RegistryRoot(hive).OpenSubKey(sRegPath, true);
                 if (oRegistryKey == null)
                     oRegistryKey = RegistryRoot(hive).CreateSubKey(sRegPath);
                 oRegistryKey.SetValue(sKeyName, value, valueKind);
@@ -59,6 +60,8 @@ namespace SettingsAndPrefs
             catch (Exception e)
             {
                 UTrace.TraceOut.Error(e);
+                if (oRegistryKey != null)
+                    oRegistryKey.Close();
                 // Argument errors, such as a value that does not match valueKind, are rethrown
                 // after tracing; every other failure is only traced and swallowed.
                 if (e is System.ArgumentException)
@@ -90,8 +93,8 @@ namespace SettingsAndPrefs
                 {
                     oRegistryKey = RegistryRoot(hive).OpenSubKey(sRegPath, true);
                     UTrace.TraceOut.Info("{0}", new Object[] { "Open registry key " + RegistryPath(hive, sRegPath) + " for write" });
-                    // Reaching here means the key opened writable, so a missing value below gets
-                    // the default written back; if the writable open was denied, only the
+                    // Reaching here means the key opened writable, so a missing value below gets a
+                    // non-null default written back; if the writable open was denied, only the
                     // read-only open runs and nothing is written.
                     boolCreateIfReadOnly = true; // set boolCreateIfReadOnly so we write readOnlyDefault unless write requested
                 }
@@ -131,10 +134,10 @@ namespace SettingsAndPrefs
                     // as stored and the default is used only when the value is missing.
                     if (objReturnValue == null)
                     {
-                        if (boolCreateIfReadOnly)
+                        if (boolCreateIfReadOnly && defaultValue != null)
                         {
                             // SetValue without a kind infers it from the runtime type of
-                            // defaultValue; a null defaultValue is not guarded here.
+                            // defaultValue; a null defaultValue is not written.
                             oRegistryKey.SetValue(sKeyName, defaultValue);
                             UTrace.TraceOut.Info("{0}", new Object[] { "Set registry value " + RegistryPath(hive, sRegPath, sKeyName) });
                         }
@@ -257,9 +260,8 @@ namespace SettingsAndPrefs
                     UTrace.TraceOut.Info("{0}", new Object[] { "Fail to open registry key " + hive.ToString() + "\\" + sRegPath });
                     return;
                 }
-                // DeleteValue with one argument throws ArgumentException when the value does not
-                // exist; that exception is not caught here.
-                oRegistryKey.DeleteValue(sKeyName);
+                // A value that does not exist is not an error.
+                oRegistryKey.DeleteValue(sKeyName, false);
                 oRegistryKey.Close();
             }
             catch (System.Security.SecurityException e)

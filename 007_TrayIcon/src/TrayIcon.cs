@@ -818,8 +818,12 @@ namespace TrayIcon
 				strFmt.FormatFlags = StringFormatFlags.MeasureTrailingSpaces;
 				strFmt.Trimming = StringTrimming.Word;
 
+				SolidBrush brush = new SolidBrush(m_contentColor);
+
 				// Text that does not fit the rectangle is cut at a word boundary.
-				grfx.DrawString(m_strContentText, m_contentFont, new SolidBrush(m_contentColor), m_recContentRectangle, strFmt);
+				grfx.DrawString(m_strContentText, m_contentFont, brush, m_recContentRectangle, strFmt);
+				brush.Dispose();
+				strFmt.Dispose();
 			}
 		
 		}
@@ -835,7 +839,7 @@ namespace TrayIcon
 			grfxWindow.PageUnit = GraphicsUnit.Pixel;
 
 			// Draw text on the background
-			Graphics grWindowBackground;
+			Graphics grWindowBackground = null;
 			// The background and text are composed in an off-screen bitmap and copied to the
 			// window in a single draw.
 			Bitmap	dib = new Bitmap(m_backGroundBitmap.Width, m_backGroundBitmap.Height);
@@ -850,11 +854,15 @@ namespace TrayIcon
 
 				DrawText(grWindowBackground);
 
-				// dib is disposed in the finally block even when drawing throws.
+				// Both are disposed in the finally block even when drawing throws.
 				grfxWindow.DrawImage(dib, 0, 0);
 			}
 			finally
 			{
+				if (grWindowBackground != null)
+				{
+					grWindowBackground.Dispose();
+				}
 				if (dib != null)
 				{
 					dib.Dispose();
@@ -874,15 +882,15 @@ namespace TrayIcon
 			// Get working area
 			m_recWorkAreaRectangle = Screen.PrimaryScreen.WorkingArea;
 
-			// Current height = Working Area.Height - Notice's height
-			m_iSavedTop = m_recWorkAreaRectangle.Height - m_iBitMapHeight;
+			// Current height = Working Area.Bottom - Notice's height
+			m_iSavedTop = m_recWorkAreaRectangle.Bottom - m_iBitMapHeight;
 
 			// Starts as a strip m_iCurrentTop pixels high at the bottom-right corner of the
 			// working area. m_iSavedTop is the Top the window would have at the full bitmap
 			// height, for example 1040 - 100 = 940 for a 1040-pixel working area and a 100-pixel
 			// bitmap.
-			this.SetBounds(m_recWorkAreaRectangle.Width - this.Width, 
-							m_recWorkAreaRectangle.Height - m_iCurrentTop, 
+			this.SetBounds(m_recWorkAreaRectangle.Right - this.Width, 
+							m_recWorkAreaRectangle.Bottom - m_iCurrentTop, 
 							this.Width, 
 							m_iCurrentTop);
 			
@@ -907,13 +915,13 @@ namespace TrayIcon
 			// window stops there.
 			if (m_iCurrentState == PopupState.UpToShow)
 			{
-				this.SetBounds(m_recWorkAreaRectangle.Width - this.Width, 
-								m_recWorkAreaRectangle.Height - m_iCurrentTop, 
+				this.SetBounds(m_recWorkAreaRectangle.Right - this.Width, 
+								m_recWorkAreaRectangle.Bottom - m_iCurrentTop, 
 								this.Width, 
 								m_iCurrentTop);
 
 				m_iCurrentTop = m_iCurrentTop + m_iIntervalValue;
-				if (m_iSavedTop >= m_recWorkAreaRectangle.Height - m_iCurrentTop)
+				if (m_iSavedTop >= m_recWorkAreaRectangle.Bottom - m_iCurrentTop)
 				{
 					// reset current top
 					m_iCurrentTop = m_iCurrentTop - m_iIntervalValue;
@@ -932,8 +940,8 @@ namespace TrayIcon
 			}
 			else if (m_iCurrentState == PopupState.DownToHide)
 			{
-				this.SetBounds(m_recWorkAreaRectangle.Width - this.Width, 
-								m_recWorkAreaRectangle.Height - m_iCurrentTop, 
+				this.SetBounds(m_recWorkAreaRectangle.Right - this.Width, 
+								m_recWorkAreaRectangle.Bottom - m_iCurrentTop, 
 								this.Width, 
 								m_iCurrentTop);
 				// Each downward tick shrinks the visible height by 8, so Top moves down until it
@@ -941,7 +949,7 @@ namespace TrayIcon
 				m_iCurrentTop = m_iCurrentTop - m_iIntervalValue;
 				// Once the window is fully below the working area it is hidden, the state returns
 				// to Hide, and the next show starts growing from a height of 0.
-				if (this.Top >= m_recWorkAreaRectangle.Height)
+				if (this.Top >= m_recWorkAreaRectangle.Bottom)
 				{
 					// shutdown timer
 					ShowingTimer.Enabled = false;
