@@ -253,9 +253,10 @@ namespace PelvaNia.Framework
 
             if (hostWindow == Application.Current.MainWindow)
             {
-                nestedFrame.Continue = false;
+                if (nestedFrame != null)
+                    nestedFrame.Continue = false;
             }
-            else
+            else if (hostWindow != null)
             {
                 hostWindow.Close();
             }

@@ -56,8 +56,8 @@ namespace PelvaNia.Framework
             {
                 // The casts to short keep negative coordinates, for example on monitors to the
                 // left of the primary one.
-                this.X = GetLoWord((int)point);
-                this.Y = GetHiWord((int)point);
+                this.X = GetLoWord((int)point.ToInt64());
+                this.Y = GetHiWord((int)point.ToInt64());
             }
         }
 
@@ -101,7 +101,7 @@ namespace PelvaNia.Framework
         {
             if (data != IntPtr.Zero)
             {
-                Int32 nVal = (Int32)data;
+                Int32 nVal = (Int32)data.ToInt64();
                 this.ActionArgument = (Int16)(nVal >> 16);
                 Int32 ActionCode = (Int16)(nVal & 0x1F);
 

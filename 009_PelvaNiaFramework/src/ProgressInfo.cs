@@ -158,7 +158,7 @@ namespace PelvaNia.Framework
         }
 
         /// <summary>
-        /// Empty for zero so the label vanishes instead of showing "0.0x".
+        /// Empty for zero so the label vanishes instead of showing "0.00x".
         /// </summary>
         public string CurrentSpeedText
         {
@@ -171,9 +171,8 @@ namespace PelvaNia.Framework
                 }
                 else
                 {
-                    // 450 gives "4.50x", but 405 gives "4.5x" because {1:D} does not pad the
-                    // fraction to two digits.
-                    return String.Format("{0:D}.{1:D}x", ((int)(CurrentSpeed / 100)), ((int)(CurrentSpeed % 100)));
+                    // 450 gives "4.50x" and 405 gives "4.05x".
+                    return String.Format("{0:D}.{1:D2}x", ((int)(CurrentSpeed / 100)), ((int)(CurrentSpeed % 100)));
                 }
             }
         }
@@ -189,7 +188,7 @@ namespace PelvaNia.Framework
                 }
                 else
                 {
-                    return String.Format("{0:D}.{1:D}x", ((int)(TargetSpeed / 100)), ((int)(TargetSpeed % 100)));
+                    return String.Format("{0:D}.{1:D2}x", ((int)(TargetSpeed / 100)), ((int)(TargetSpeed % 100)));
                 }
             }
         }

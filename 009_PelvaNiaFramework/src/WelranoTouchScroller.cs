@@ -608,7 +608,8 @@ namespace PelvaNia.Framework
                 }
             }
 
-            CompositionTarget.Rendering += CompositionTarget_RenderingHandler;
+            if (this.IsLoaded)
+                CompositionTarget.Rendering += CompositionTarget_RenderingHandler;
         }
         #endregion
 
@@ -746,6 +747,7 @@ namespace PelvaNia.Framework
                 // with the new width.
                 child.SetValue(ChildTargetLocationProperty, DependencyProperty.UnsetValue);
             }
+            ts.InvalidateMeasure();
         }
 
         public static readonly DependencyProperty ChildSizeProperty =
