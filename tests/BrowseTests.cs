@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml.XPath;
 using Valletra.Venue.CNDownloadAPI;
 using Welrano.RCPlugin.Venue.CNBrowseAPI;
 using Xunit;
@@ -89,6 +91,24 @@ namespace RNow.Tests
         public void RecommendationsAreTheTitlesSimilarToOne()
         {
             Assert.Equal(new[] { 2, 4 }, browse.getRecommendedTitles(1).Titles.Select(t => t.TitleID));
+        }
+
+        // The catalogue feed's ratings read alike on a machine whose decimal separator is a comma.
+        [Fact]
+        public void FeedRatingIgnoresTheMachineCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                XPathNavigator rating = new XPathDocument(new StringReader("<UserRating>3.5</UserRating>")).CreateNavigator().SelectSingleNode("UserRating");
+                Type feed = typeof(Welrano.RCPlugin.Venue.MovieTitle).Assembly.GetType("Welrano.RCPlugin.Venue.CNFeedProvider");
+                Assert.Equal(3.5, feed.GetMethod("getValueAsDouble").Invoke(null, new object[] { rating }));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.XPath;
 using System.Web;
 
@@ -42,7 +43,7 @@ namespace Welrano.RCPlugin.Venue
         {
             double r = 0;
             if (node != null)
-                double.TryParse(node.Value, out r);
+                double.TryParse(node.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out r);
             return r;
         }
 

@@ -580,6 +580,7 @@ namespace Welrano.RCPlugin.Venue
                         }
                         catch (Exception ex)
                         {
+                            ShowBusySpinner(false);
                             TraceOut.Info("An error occured: {0}", ex.Message);
                             while (ex.InnerException != null)
                             {
@@ -670,12 +671,16 @@ namespace Welrano.RCPlugin.Venue
                 catch (Exception ex)
                 {
                     // Exceptions here, including errors rethrown by e.Result, choose the error
-                    // text from the outer message only. The other paths use the innermost message.
+                    // text from the innermost message, as the other paths do.
                     ShowBusySpinner(false);
                     TraceOut.Info(ex.Message);
                     if (ex.InnerException != null)
                     {
                         TraceOut.Info(ex.InnerException.Message);
+                    }
+                    while (ex.InnerException != null)
+                    {
+                        ex = ex.InnerException;
                     }
                     showErrorWindow(ex.Message);
                 }

@@ -217,7 +217,8 @@ namespace Welrano.RCPlugin.Venue
             set;
         }
         
-        bool _allDataFetched = false;
+        // True until a data worker starts, since a listing that fits in one page starts none.
+        bool _allDataFetched = true;
         bool _canResumeQuery = false;
         bool _titlesAdded = false;
         int _TitleCount = 0;
@@ -315,7 +316,8 @@ namespace Welrano.RCPlugin.Venue
 
         /// <summary>
         /// The Genres check makes the setup below run only on the first load, because the page can
-        /// be unloaded and loaded again while keeping its state.
+        /// be unloaded and loaded again while keeping its state; while no categories came, it runs
+        /// on each load, so the worker handlers are removed before they are added.
         /// </summary>
         public void LibraryView_Loaded(object sender, RoutedEventArgs e)
         {
@@ -353,11 +355,12 @@ namespace Welrano.RCPlugin.Venue
                     if (!_error_loading_store)
                     {
                         //Initialize Background threads
+                        _DataThread.DoWork -= new DoWorkEventHandler(_DataThread_DoWork);
                         _DataThread.DoWork += new DoWorkEventHandler(_DataThread_DoWork);
+                        _DataThread.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(_DataThread_RunWorkerCompleted);
                         _DataThread.RunWorkerCompleted += new RunWorkerCompletedEventHandler(_DataThread_RunWorkerCompleted);
                         _DataThread.WorkerSupportsCancellation = true;
 
-                        _DisplayViewableItemsThread.DoWork += new DoWorkEventHandler(_DisplayViewableItemsThread_DoWork);
                         _DisplayViewableItemsThread.WorkerSupportsCancellation = true;
 
 
@@ -416,6 +419,8 @@ namespace Welrano.RCPlugin.Venue
 
                 //Register Events
                 CarouselSlider.ValueChanged += new RoutedPropertyChangedEventHandler<double>(CarouselSlider_ValueChanged);
+                // The thumbnail worker is static, so this page's handler is added per load and removed on unload.
+                _DisplayViewableItemsThread.DoWork += new DoWorkEventHandler(_DisplayViewableItemsThread_DoWork);
                 EvbeTecStore.BrowseAPI.getTitlesByNavigationCompleted +=new CNBrowseAPI.getTitlesByNavigationCompletedEventHandler(getTitlesByNavigationCompleted);
                 EvbeTecStore.BrowseAPI.searchForTitleDetailCompleted +=new CNBrowseAPI.searchForTitleDetailCompletedEventHandler(searchForTitleDetailCompleted);
                 EvbeTecStore.BrowseAPI.getTitleListingCompleted +=new CNBrowseAPI.getTitleListingCompletedEventHandler(getTitleListingCompleted);
@@ -529,11 +534,12 @@ namespace Welrano.RCPlugin.Venue
         {
             CancelBackgroundThreads();
             //Save this so when we come back to the store we know what our position was.
-            if (this.Genres.Count > 0)
+            if (this.Genres != null && this.Genres.Count > 0)
             {
                 this.OldSelectedIndex = Carousel.CurrentItem;
             }
             this.CarouselSlider.ValueChanged -= new RoutedPropertyChangedEventHandler<double>(CarouselSlider_ValueChanged);
+            _DisplayViewableItemsThread.DoWork -= new DoWorkEventHandler(_DisplayViewableItemsThread_DoWork);
             EvbeTecStore.BrowseAPI.getTitlesByNavigationCompleted -= new CNBrowseAPI.getTitlesByNavigationCompletedEventHandler(getTitlesByNavigationCompleted);
             EvbeTecStore.BrowseAPI.searchForTitleDetailCompleted -= new CNBrowseAPI.searchForTitleDetailCompletedEventHandler(searchForTitleDetailCompleted);
             EvbeTecStore.BrowseAPI.getTitleListingCompleted -= new CNBrowseAPI.getTitleListingCompletedEventHandler(getTitleListingCompleted);
@@ -662,7 +668,9 @@ namespace Welrano.RCPlugin.Venue
                 }
                 else
                 {
-                    // Leaving search removes its category entry and resets the search controls.
+                    // Leaving search removes its category entry and resets the search controls; this
+                    // category is the one a stopped search returns to.
+                    _genreIDBeforeSearch = GenreID;
                     RemoveSearchResultsCategory();
                     this._SearchText.Text = string.Empty;
                     this._SearchText.IsEnabled = true;
@@ -1097,6 +1105,7 @@ namespace Welrano.RCPlugin.Venue
                         }
                         catch (Exception exc)
                         {
+                            ShowBusySpinner(false);
                             UTrace.TraceOut.Info("An error occured: {0}", exc.Message);
 
                             while (exc.InnerException != null)
@@ -1155,6 +1164,10 @@ namespace Welrano.RCPlugin.Venue
 						if ( exc.InnerException != null ) 
 						{
 							UTrace.TraceOut.Info( exc.InnerException.Message );
+						}
+						while (exc.InnerException != null)
+						{
+							exc = exc.InnerException;
 						}
 						showErrorWindow(exc.Message);
                     }
@@ -1551,8 +1564,8 @@ namespace Welrano.RCPlugin.Venue
                     try
                     {
 
-                        // A response with a non-zero code or no titles is dropped here without any
-                        // message or state change.
+                        // A first page with a non-zero code or no titles is dropped here without
+                        // any message or state change.
                         if (e.Result.ResponseCode == 0 && e.Result.TotalItems > 0) //Successful result
                         {
                             _isRunningQuery = false;
@@ -1619,15 +1632,27 @@ namespace Welrano.RCPlugin.Venue
                             {
                                 // The data worker has already filled this range with placeholders;
                                 // they are removed and the real titles put in their place, so the
-                                // list length stays equal to the total.
-                                this._categoryResults.RemoveRange(firstItemIndex, e.Result.Titles.GetLength(0));
-                                this._categoryResults.InsertRange(firstItemIndex, e.Result.Titles);
+                                // list length stays equal to the total. This runs on the UI thread,
+                                // where the title timer reads the list.
+                                this.Dispatcher.Invoke(DispatcherPriority.Normal,
+                                    (DispatcherOperationCallback)delegate(object arg)
+                                    {
+                                        this._categoryResults.RemoveRange(firstItemIndex, e.Result.Titles.GetLength(0));
+                                        this._categoryResults.InsertRange(firstItemIndex, e.Result.Titles);
+                                        return null;
+                                    }, null);
 
                                 _titlesAdded = true;
 
                                 // Wakes the data worker waiting for this page.
                                 this._FetchDataBackground.Set();
                             }
+                        }
+                        else if (Thread.CurrentThread.IsBackground)
+                        {
+                            // A later page that failed or came back empty also wakes the data
+                            // worker, which asks for it again.
+                            this._FetchDataBackground.Set();
                         }
                     }
                     catch (Exception exc)
@@ -1739,8 +1764,13 @@ namespace Welrano.RCPlugin.Venue
                             }
                             else
                             {
-                                this._searchResults.RemoveRange(firstItemIndex, e.Result.Titles.GetLength(0));
-                                this._searchResults.InsertRange(firstItemIndex, e.Result.Titles);
+                                this.Dispatcher.Invoke(DispatcherPriority.Normal,
+                                    (DispatcherOperationCallback)delegate(object arg)
+                                    {
+                                        this._searchResults.RemoveRange(firstItemIndex, e.Result.Titles.GetLength(0));
+                                        this._searchResults.InsertRange(firstItemIndex, e.Result.Titles);
+                                        return null;
+                                    }, null);
 
                                 _titlesAdded = true;
 

@@ -106,7 +106,7 @@ namespace Welrano.RCPlugin.Venue
                     }
                 }
 
-                // An empty reply from the service is flagged as a load error; an exception is not.
+                // An empty reply from the service is flagged as a load error, as is an exception.
                 if (genres.Genres.Length == 0)
                 {
                     _error_loading_categories = true;
@@ -114,7 +114,7 @@ namespace Welrano.RCPlugin.Venue
             }
             catch (Exception)
             {
-                ;
+                _error_loading_categories = true;
             }
             return genreList;
         }

@@ -62,7 +62,7 @@ namespace Welrano.RCPlugin.Venue
                 else if (values.Length >= 2)
                 {
                     string tempStr1 = values[0].ToString();
-                    string tempStr2 = values[1].ToString();
+                    string tempStr2 = System.Convert.ToString(values[1]);
                     composite = tempStr1;
                     if (!string.IsNullOrEmpty(tempStr1) && !string.IsNullOrEmpty(tempStr2))
                     {
