@@ -216,6 +216,7 @@ namespace MediaManager
             // missing, the location is left unchanged.
             if (Directory.Exists(mediaLoc))
             {
+                string previousLoc = ContentManager.MediaLoc;
                 ContentManager.MediaLoc = mediaLoc;
 
                 // Files are only moved when something is queued. With an empty queue only MediaLoc
@@ -240,12 +241,16 @@ namespace MediaManager
                             i++;
                         }
 
-                        // If the download is still running after the wait, the files are not moved
-                        // and downloading is not restarted.
+                        // If the download is still running after the wait, the files are not moved,
+                        // downloading is not restarted and the previous location is kept.
                         if (!IsDownloading())
                         {
                             ContentManager.MoveVideoStorageLocation(mediaLoc);
                             StartDownload();
+                        }
+                        else
+                        {
+                            ContentManager.MediaLoc = previousLoc;
                         }
                     }
                     else

@@ -294,11 +294,10 @@ namespace Welrano.RCPlugin.Venue
         {
             cache = new VideoListCache();
             cache.ListChanged += VideoListCache_ListChanged;
-            // Subscribes the delegates current at this moment, not the events themselves. Handlers
-            // added to VideoListUpdateBegin or VideoListUpdateEnd after sign-in are not reached
-            // until the next sign-in.
-            cache.VideoListUpdateBegin += VideoListUpdateBegin;
-            cache.VideoListUpdateEnd += VideoListUpdateEnd;
+            // Forwarded through handlers of this list, so handlers added to VideoListUpdateBegin or
+            // VideoListUpdateEnd after sign-in are reached too.
+            cache.VideoListUpdateBegin += VideoListCache_VideoListUpdateBegin;
+            cache.VideoListUpdateEnd += VideoListCache_VideoListUpdateEnd;
             cache.StartRefreshVideoList();
 
             timerRefreshVideoList = new Timer();
@@ -337,10 +336,22 @@ namespace Welrano.RCPlugin.Venue
             {
                 cache.StopRefreshVideoList();
                 cache.ListChanged -= VideoListCache_ListChanged;
-                cache.VideoListUpdateBegin -= VideoListUpdateBegin;
-                cache.VideoListUpdateEnd -= VideoListUpdateEnd;
+                cache.VideoListUpdateBegin -= VideoListCache_VideoListUpdateBegin;
+                cache.VideoListUpdateEnd -= VideoListCache_VideoListUpdateEnd;
                 cache = null;
             }
+        }
+
+        private void VideoListCache_VideoListUpdateBegin(object sender, EventArgs e)
+        {
+            EventHandler handler = VideoListUpdateBegin;
+            if (handler != null) handler(sender, e);
+        }
+
+        private void VideoListCache_VideoListUpdateEnd(object sender, EventArgs e)
+        {
+            EventHandler handler = VideoListUpdateEnd;
+            if (handler != null) handler(sender, e);
         }
 
         /// <summary>
