@@ -1,5 +1,5 @@
 /* Stand-in for the native portable-device library DeviceManager.dll (imported by
- * 003_MediaManager/src/DeviceManagerWrapper.cs). A plain device layer with no device
+ * MediaManager/src/DeviceManagerWrapper.cs). A plain device layer with no device
  * attached: queries find nothing and a sync has nowhere to go. When the environment variable
  * RN_DEVICE_FOLDER names a folder, that folder is one device: a sync copies the file into it,
  * keeping the percent for RN_GetProgress, and a cancel stops the copy. No window message is

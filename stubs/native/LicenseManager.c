@@ -1,5 +1,5 @@
 /* Stand-in for the native DRM licence client LicenseManager.dll (imported by
- * 003_MediaManager/src/DownloadManager.cs, LicenseManagerWrapper). It ALWAYS REFUSES:
+ * MediaManager/src/DownloadManager.cs, LicenseManagerWrapper). It ALWAYS REFUSES:
  * no licence is held, fetching or individualising fails, there is nothing to delete.
  * Strings arrive as UTF-16 (LPWStr); 1 means success to the caller. */
 #include <stdint.h>
