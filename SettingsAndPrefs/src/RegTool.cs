@@ -85,7 +85,7 @@ namespace SettingsAndPrefs
             RegistryKey oRegistryKey = null;
             try
             {
-                bool boolCreateIfReadOnly = false;
+                bool boolOpenedForWrite = false;
                 // create registry path if not there
                 // open or if read only open read only
 
@@ -96,7 +96,7 @@ namespace SettingsAndPrefs
                     // Reaching here means the key opened writable, so a missing value below gets a
                     // non-null default written back; if the writable open was denied, only the
                     // read-only open runs and nothing is written.
-                    boolCreateIfReadOnly = true; // set boolCreateIfReadOnly so we write readOnlyDefault unless write requested
+                    boolOpenedForWrite = true; // set boolOpenedForWrite so a missing value gets the default written
                 }
                 catch (System.Security.SecurityException e)
                 {
@@ -134,7 +134,7 @@ namespace SettingsAndPrefs
                     // as stored and the default is used only when the value is missing.
                     if (objReturnValue == null)
                     {
-                        if (boolCreateIfReadOnly && defaultValue != null)
+                        if (boolOpenedForWrite && defaultValue != null)
                         {
                             // SetValue without a kind infers it from the runtime type of
                             // defaultValue; a null defaultValue is not written.
