@@ -26,23 +26,23 @@ namespace PelvaNia.Framework
         /// </summary>
         public static bool LockPath(string taskKey, string path, out string lockedTaskKey)
         {
-            bool wasLocked = false;
+            bool lockGranted = false;
 
             if (IsPathLocked(path, out lockedTaskKey))
             {
                 // For itself is OK
                 if (lockedTaskKey.CompareTo(taskKey) == 0)
                 {
-                    wasLocked = true;
+                    lockGranted = true;
                 }
             }
             else
             {
                 // New entry
                 TaskStatusMap.Add(path, taskKey);
-                wasLocked = true;
+                lockGranted = true;
             }
-            return wasLocked;
+            return lockGranted;
         }
 
         /// <summary>

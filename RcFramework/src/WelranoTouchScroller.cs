@@ -193,21 +193,21 @@ namespace PelvaNia.Framework
                 {
                     _currentInertia = this.ThrownInertia;
                     // Each 10.66 pixels of drag counts as one item; for example a drag of +32
-                    // gives tempVal 3, so the target moves three items left of CurrentItem.
+                    // gives itemShift 3, so the target moves three items left of CurrentItem.
                     if (Math.Abs(_speed) >= 10.66)
                     {
-                        int tempVal = (int)(_speed / 10.66);
+                        int itemShift = (int)(_speed / 10.66);
                         // The jump is clamped first to the valid index range and then to at most
                         // one page in either direction.
-                        if (CurrentItem - tempVal < 0)
-                            tempVal = CurrentItem;
-                        else if (CurrentItem - tempVal >= this.InternalChildren.Count)
-                            tempVal = -(this.InternalChildren.Count - 1 - CurrentItem);
-                        if (tempVal < -PageSize)
-                            tempVal = -PageSize;
-                        else if (tempVal > PageSize)
-                            tempVal = PageSize;
-                        SetNewTarget(CurrentItem - tempVal);
+                        if (CurrentItem - itemShift < 0)
+                            itemShift = CurrentItem;
+                        else if (CurrentItem - itemShift >= this.InternalChildren.Count)
+                            itemShift = -(this.InternalChildren.Count - 1 - CurrentItem);
+                        if (itemShift < -PageSize)
+                            itemShift = -PageSize;
+                        else if (itemShift > PageSize)
+                            itemShift = PageSize;
+                        SetNewTarget(CurrentItem - itemShift);
                     }
                     else
                         this.SnapToClosestItem();
@@ -621,14 +621,14 @@ namespace PelvaNia.Framework
         /// </summary>
         public void AutoScroll(int Direction, int amount)
         {
-            int tempItem = _targetItem;
+            int newTarget = _targetItem;
             if (Direction == 1)
             {
                 if (CurrentItem == this.InternalChildren.Count - 1)
                     return;
                 if (CurrentItem + amount > this.InternalChildren.Count - 1)
                     amount = this.InternalChildren.Count - 1 - CurrentItem;
-                tempItem = CurrentItem + amount;
+                newTarget = CurrentItem + amount;
 
             }
             else
@@ -637,10 +637,10 @@ namespace PelvaNia.Framework
                     return;
                 if (CurrentItem - amount < 0)
                     amount = CurrentItem;
-                tempItem = CurrentItem - amount;
+                newTarget = CurrentItem - amount;
             }
             _currentInertia = this.ThrownInertia;
-            SetNewTarget(tempItem);
+            SetNewTarget(newTarget);
         }
 
         /// <summary>
