@@ -103,17 +103,17 @@ namespace PelvaNia.Framework
             {
                 Int32 nVal = (Int32)data.ToInt64();
                 this.ActionArgument = (Int16)(nVal >> 16);
-                Int32 ActionCode = (Int16)(nVal & 0x1F);
+                Int32 ActionCode = nVal & 0x1F;
 
                 this.ActionCommandCode =
                     (FLICKACTION_COMMANDCODE)ActionCode;
 
-                Int32 DirectionCode = (Int16)((nVal >> 5) & 0x7);
+                Int32 DirectionCode = (nVal >> 5) & 0x7;
 
                 this.Direction =
                     (FLICKDIRECTION)DirectionCode;
 
-                Int32 Modifiers = (Int16)((nVal >> 8) & 0xFF);
+                Int32 Modifiers = (nVal >> 8) & 0xFF;
 
                 // Bit 7 of the modifier byte marks the inking surface; bits 5-6 are reserved.
                 this.OnInkingSurface = Convert.ToBoolean(Modifiers & 0x80);

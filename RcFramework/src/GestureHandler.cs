@@ -46,14 +46,14 @@ namespace PelvaNia.Framework
             // The parameter values that are used here are defined in the Platform SDK header file WinUser.h. 
             GESTURECONFIG[] gestureConfigs = new GESTURECONFIG[]{
                     new GESTURECONFIG(){
-                        dwID = (uint)0, 
+                        dwID = 0, 
                         dwWant = GC_ALLGESTURES, 
-                        dwBlock = (uint)0
+                        dwBlock = 0
                     }
                 };
 
             // Set the configuration parameters in the array.
-            return SetGestureConfig(hwnd, (uint)0, (uint)1, gestureConfigs, (uint)Marshal.SizeOf(typeof(GESTURECONFIG)));
+            return SetGestureConfig(hwnd, 0, 1, gestureConfigs, (uint)Marshal.SizeOf(typeof(GESTURECONFIG)));
         }       
     }
 }
