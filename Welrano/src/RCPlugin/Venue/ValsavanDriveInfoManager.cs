@@ -124,11 +124,11 @@ namespace Welrano.RCPlugin.Venue
         public static bool CheckDiskSpace(ref float spaceRequired)
         {
             bool result = false;
-            string width = Settings.Registry.BurnRightHDlocation;
+            string burnLocation = Settings.Registry.BurnRightHDlocation;
             FixedDrive driveInfo = null;
 
             // With no burn location set, the drive holding the system directory is used.
-            if (String.IsNullOrEmpty(width))
+            if (String.IsNullOrEmpty(burnLocation))
             {
                 foreach (FixedDrive tmpDriveInfo in ValsavanDriveInfoManager.DriveList)
                 {
@@ -141,7 +141,7 @@ namespace Welrano.RCPlugin.Venue
             }
             else
             {
-                driveInfo = ValsavanDriveInfoManager.GetDriveInfo(width);
+                driveInfo = ValsavanDriveInfoManager.GetDriveInfo(burnLocation);
             }
             string allocatedString = Settings.Registry.HardDriveSpaceAllocated;
             // Takes the leading number of the allocation setting, so "20 GB" gives 20; a
