@@ -93,9 +93,7 @@ namespace Welrano.RCPlugin.Venue
                     }
                     else
                     {
-                        string o = video.ThumbnailPath;
-
-                        video.ThumbnailPath = o;
+                        video.ThumbnailPath = video.ThumbnailPath;
                     }
                 }
             }
@@ -198,16 +196,16 @@ namespace Welrano.RCPlugin.Venue
         {
             if (File.Exists(path))
             {
-                Stream m = null;
+                Stream stream = null;
                 try
                 {
                     // ReadWrite sharing lets the file open while another writer still holds it. A
                     // decode or I/O failure returns false, so pollers try again later.
-                    m = File.Open(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
-                    if (m!=null)
+                    stream = File.Open(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
+                    if (stream!=null)
                     {
-                        BitmapDecoder.Create(m, BitmapCreateOptions.IgnoreImageCache, BitmapCacheOption.Default);                
-                        m.Close();
+                        BitmapDecoder.Create(stream, BitmapCreateOptions.IgnoreImageCache, BitmapCacheOption.Default);                
+                        stream.Close();
                         return true;
                     }
                 }
@@ -228,7 +226,7 @@ namespace Welrano.RCPlugin.Venue
                     TraceOut.Info(e);                    
                 }
                 
-                if (m != null) m.Close();
+                if (stream != null) stream.Close();
 
             }
             return  false;
