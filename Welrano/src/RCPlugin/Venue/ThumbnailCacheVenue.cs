@@ -97,19 +97,19 @@ namespace Welrano.RCPlugin.Venue
             // Stored before any binding so DownloadCompleted and DownloadFailed, which fire later,
             // can reach the item.
             mMovieItem = item;
-            string s = LocalThumbnailPath();
+            string localPath = LocalThumbnailPath();
             try
             {
-                if (isLocalThumbnailExist(s))
+                if (isLocalThumbnailExist(localPath))
                 {
-                    bindLocalImage(item, s);
+                    bindLocalImage(item, localPath);
                     return;
                 }
 
                 DownloadThumbnail();
-                if (isLocalThumbnailExist(s))
+                if (isLocalThumbnailExist(localPath))
                 {
-                    bindLocalImage(item, s);
+                    bindLocalImage(item, localPath);
                     return;
                 }
             }
@@ -145,10 +145,10 @@ namespace Welrano.RCPlugin.Venue
             }
 
             mImage = image;
-            string s = LocalThumbnailPath();
-            if (localThumbnailIsReady(s))
+            string localPath = LocalThumbnailPath();
+            if (localThumbnailIsReady(localPath))
             {
-                bindLocalImage(image, s);
+                bindLocalImage(image, localPath);
                 return;
             }
             else
@@ -564,8 +564,7 @@ namespace Welrano.RCPlugin.Venue
                         // IgnoreImageCache makes the decoder read this stream rather than reuse an
                         // earlier decode. The decoder itself is discarded, since only whether it
                         // could be created matters.
-                        BitmapDecoder thumbnailImageSource =
-                            BitmapDecoder.Create(thumbnailStream, BitmapCreateOptions.IgnoreImageCache, BitmapCacheOption.Default);
+                        BitmapDecoder.Create(thumbnailStream, BitmapCreateOptions.IgnoreImageCache, BitmapCacheOption.Default);
                         thumbnailStream.Close();
                         return true;
                     }
