@@ -310,8 +310,7 @@ namespace Welrano.RCPlugin.Venue
         public VideoMetas GetMetas()
         {
 
-            Metadata _m = MediaManager.MediaService.Instance.GetMetadata(TitleID);
-            return VideoMetas.Convert(_m);
+            return VideoMetas.Convert(MediaManager.MediaService.Instance.GetMetadata(TitleID));
         }
 
         public void UpdateStatusFromVideoFile(bool isPortable)
