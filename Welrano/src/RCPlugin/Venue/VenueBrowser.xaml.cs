@@ -56,7 +56,7 @@ namespace Welrano.RCPlugin.Venue
 
             // The host must have its child before the browser's events are wired and before
             // ObjectForScripting is set on it.
-            _BrowserHost.Child = _Browser as WinForms.Control;
+            _BrowserHost.Child = _Browser;
             _Browser.IsWebBrowserContextMenuEnabled = false;
             _Browser.CanGoBackChanged += _Browser_CanGoBackChanged;
             _Browser.CanGoForwardChanged += _Browser_CanGoForwardChanged;
@@ -136,10 +136,10 @@ namespace Welrano.RCPlugin.Venue
         }
         private void cmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            RoutedCommand c = e.Command as RoutedCommand;
+            RoutedCommand command = e.Command as RoutedCommand;
             // Alt+Left is ignored while the Back button is disabled, which keeps GoBack from being
             // called with no history.
-            if (c.Name == "Back" && _BtnNavBack.IsEnabled)
+            if (command.Name == "Back" && _BtnNavBack.IsEnabled)
             {
                 OnNavBack(null, new EventArgs());
             }
