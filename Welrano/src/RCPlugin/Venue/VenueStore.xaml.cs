@@ -82,10 +82,10 @@ namespace Welrano.RCPlugin.Venue
         /// </summary>
         private void cmdBindingActivate_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            string content = e.Parameter as string;
-            if (!string.IsNullOrEmpty(content))
+            string baseUrl = e.Parameter as string;
+            if (!string.IsNullOrEmpty(baseUrl))
             {
-                setBaseURL(content);
+                setBaseURL(baseUrl);
             }
 
             bindShortCutCommand();
