@@ -80,7 +80,7 @@ namespace Welrano.RCPlugin.Venue
             // (offsets 0, 25, 50), and page 4 is not, because 75 is not below 60.
             int pageSize = 25;
             int totalItems = 25;
-            List<TitleListingPurchased> untitles = new List<TitleListingPurchased>();
+            List<TitleListingPurchased> fetchedTitles = new List<TitleListingPurchased>();
             bool complete = true;
             if (VideoListUpdateBegin != null) VideoListUpdateBegin(null, null);
 
@@ -89,7 +89,7 @@ namespace Welrano.RCPlugin.Venue
                 try
                 {
                     GetMyVideosResponse response = DownloadAPI.getMyVideos(i, pageSize, StreamAPIPurchaseType.PurchaseRental, TitleTypeFilter.All, WatchStatus.New);
-                    untitles.AddRange(response.Titles);
+                    fetchedTitles.AddRange(response.Titles);
                     // After a full scan, meeting a cached title means the rest are already known,
                     // so the method returns here without fetching thumbnails or calling
                     // UpdateList, and this pass reports no removals.
@@ -113,7 +113,7 @@ namespace Welrano.RCPlugin.Venue
               
             DownloadThumbnails();
             if (complete)
-                UpdateList(untitles.ToArray());
+                UpdateList(fetchedTitles.ToArray());
 
             if (VideoListUpdateEnd != null) VideoListUpdateEnd(null, null);
             _fullScan = _fullScan || complete;
