@@ -328,8 +328,8 @@ string xamlTextBlock = @"<TextBlock xmlns='http://schemas.microsoft.com/winfx/20
                                 // replaced in the map after the dialog is built is the one that
                                 // runs. A key removed before the click throws
                                 // KeyNotFoundException.
-                                link.Click += (RoutedEventHandler)
-                                    ((sender, args) => HyperLinkEventMap[link.Name](this, args));
+                                link.Click +=
+                                    (sender, args) => HyperLinkEventMap[link.Name](this, args);
                             }
                             else
                             {
