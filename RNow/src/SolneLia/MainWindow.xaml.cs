@@ -159,8 +159,8 @@ namespace SolneLia {
             WindowsFormsApplication.EnableVisualStyles();
 
             // A missing ProviderName stops construction with a configuration error.
-            string v = ConfigurationManager.AppSettings["ProviderName"];
-            if (string.IsNullOrEmpty(v))
+            string providerName = ConfigurationManager.AppSettings["ProviderName"];
+            if (string.IsNullOrEmpty(providerName))
             {
                 UTrace.TraceOut.Error("Failed to load provider name from config file");
                 throw new ConfigurationErrorsException("ProviderName");
@@ -924,8 +924,8 @@ namespace SolneLia {
             if (!ShortcutKeyEnable)
                 return;
 
-            RoutedCommand temp = e.Command as RoutedCommand;
-            switch (temp.Name)
+            RoutedCommand command = e.Command as RoutedCommand;
+            switch (command.Name)
             {
                 case ("Library"):
                     OnLibrary(sender, e);
