@@ -35,16 +35,16 @@ namespace SolneLia
 
         protected override void OnSourceInitialized(EventArgs e)
         {
-            WindowInteropHelper h = new WindowInteropHelper(this);
+            WindowInteropHelper windowInteropHelper = new WindowInteropHelper(this);
             // The window handle exists from here on, which the composition target below needs.
             base.OnSourceInitialized(e);
             IntPtr desktopHWND = Win32.GetDesktopWindow();
             RECT desktopWindowSize = new RECT();
             Win32.GetWindowRect(desktopHWND, ref desktopWindowSize);
-            HwndSource hs = HwndSource.FromHwnd(h.Handle);
+            HwndSource windowHandleSource = HwndSource.FromHwnd(windowInteropHelper.Handle);
             // Converts the desktop size from device pixels to device-independent units so it
             // matches Top and Left.
-            Vector desktopSize = hs.CompositionTarget.TransformFromDevice.Transform(new Vector(desktopWindowSize.Width, desktopWindowSize.Height));
+            Vector desktopSize = windowHandleSource.CompositionTarget.TransformFromDevice.Transform(new Vector(desktopWindowSize.Width, desktopWindowSize.Height));
             // For a 1920 by 1080 desktop and a 400 by 300 window this gives Top 390 and Left 760.
             Top = desktopSize.Y / 2 - (this.ActualHeight / 2);
             Left = desktopSize.X / 2 - (this.ActualWidth / 2);
