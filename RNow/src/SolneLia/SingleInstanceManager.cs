@@ -44,7 +44,7 @@ namespace SolneLia
 
                 if (Settings.IsChromeless)
                 {
-                    DialogBase msgNoMessage = new DialogBase()
+                    DialogBase startMenuNotice = new DialogBase()
                     {
                         Title = app.FindResource("RcsAppTitle") as string,
                         showCancelButton = false,
@@ -56,7 +56,7 @@ namespace SolneLia
                     };
                     // This blocks until the notice is closed, and in this mode the new arguments
                     // are never parsed.
-                    msgNoMessage.ShowDialog();
+                    startMenuNotice.ShowDialog();
                 }
 
                 else
