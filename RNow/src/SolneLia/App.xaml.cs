@@ -1168,7 +1168,7 @@ namespace SolneLia
         {
             string csRegPath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\" + csExeName;
 
-            bool bLabelCreatorInstalled = false;
+            bool bAppInstalled = false;
             Microsoft.Win32.RegistryKey rk = null;
 
             rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(csRegPath);
@@ -1182,13 +1182,13 @@ namespace SolneLia
                     // "C:\Tools\x.exe".
                     csExePath += csExeName;
                     if (File.Exists(csExePath))
-                        bLabelCreatorInstalled = true;
+                        bAppInstalled = true;
                 }
 
                 // The key is closed only when it was opened; a missing key returns false.
                 rk.Close();
             }
-            return bLabelCreatorInstalled;
+            return bAppInstalled;
         }
 
         /// <summary>
