@@ -799,7 +799,7 @@ namespace SolneLia {
                             // Handled
                             handled = true;
                         }
-                        else if ((uint)msg == 0x02cb)
+                        else if ((uint)msg == FlickHandler.WM_TABLET_FLICK)
                         {
                             UTrace.TraceOut.Info("{0}: TouchSmartMessage: WM_TABLET_FLICK", DateTime.Now.ToString("mm:ss.fff"));
                             FlickInfo flickInfo = FlickHandler.TranslateMessageData(lParam, wParam);
