@@ -845,9 +845,7 @@ namespace SolneLia {
         /// </summary>
         private IntPtr OnGetMinMaxInfo(IntPtr hwnd, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
-            IntPtr result = IntPtr.Zero;
-
-            return result;
+            return IntPtr.Zero;
         }
 
 
@@ -1120,8 +1118,8 @@ namespace SolneLia {
 
         private void On_Help(object sender, RoutedEventArgs e)
         {
-            Uri tempUri = new Uri(SettingsAndPrefs.UrlRedirectSettings.SupportURL);
-            CommonUtility.BrowserNavigateTo(tempUri, "");
+            Uri supportUri = new Uri(SettingsAndPrefs.UrlRedirectSettings.SupportURL);
+            CommonUtility.BrowserNavigateTo(supportUri, "");
         }
 
         private void OnHelpMenuOpened(object sender, RoutedEventArgs e)
@@ -1144,7 +1142,7 @@ namespace SolneLia {
             // A null keyword opens the table of contents. Otherwise the keyword is used as a topic
             // id.
             System.Windows.Forms.HelpNavigator helpMode = HelpIndex == null ? System.Windows.Forms.HelpNavigator.TableOfContents : System.Windows.Forms.HelpNavigator.TopicId;
-            System.Windows.Forms.Help.ShowHelp(ctrl, Application.Current.Properties["HelpFilePath"] as String, helpMode, HelpIndex == null ? null : (Object)HelpIndex);
+            System.Windows.Forms.Help.ShowHelp(ctrl, Application.Current.Properties["HelpFilePath"] as String, helpMode, HelpIndex == null ? null : HelpIndex);
             ctrl = null;
         }
 
