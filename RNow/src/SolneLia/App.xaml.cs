@@ -1123,7 +1123,6 @@ namespace SolneLia
                     }
                 }
 
-                IReadOnlySettings appSettings = this.ReadOnlySettings;
                  // Every read of the ReadOnlySettings property creates a new instance, so this
                  // registers a separate object under "SolneLiaSettings" for the plugins.
                  PluginMgr.Current.ReadOnlySettings.Add("SolneLiaSettings", this.ReadOnlySettings);
@@ -1137,10 +1136,7 @@ namespace SolneLia
         {
             get
             {
-                ReadOnlySettings rs = new ReadOnlySettings();
-                IReadOnlySettings iReadOnlySettings = rs;
-
-                return iReadOnlySettings;
+                return new ReadOnlySettings();
             }
         }
 
