@@ -41,8 +41,7 @@ namespace Welrano.RCPlugin.Venue
             string strFormat = "<Hyperlink NavigateUri='{0}'>{1}</Hyperlink>";
             linkDescript = HttpUtility.HtmlEncode(HttpUtility.HtmlDecode(linkDescript));
             url = HttpUtility.HtmlEncode(HttpUtility.HtmlDecode(url));
-            string hlink = string.Format(strFormat, url, linkDescript);
-            return hlink;
+            return string.Format(strFormat, url, linkDescript);
         }
 
         public static string WrapInlines(string str)
