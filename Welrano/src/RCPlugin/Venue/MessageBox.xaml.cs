@@ -306,21 +306,21 @@ namespace Welrano.RCPlugin.Venue
                     // Malformed markup in a message string makes this load throw to the caller.
                     TextBlock textBlock = (TextBlock)XamlReader.Load(xmlReader);
 
-                    foreach (Inline il in textBlock.Inlines)
+                    foreach (Inline inline in textBlock.Inlines)
                     {
                         // Reset for each inline, so the null-coalescing below always attaches a
                         // new handler.
-                        RoutedEventHandler r = null;
-                        Hyperlink link = il as Hyperlink;
+                        RoutedEventHandler clickHandler = null;
+                        Hyperlink link = inline as Hyperlink;
                         if (link != null)
                         {
                             if (!string.IsNullOrEmpty(link.Name) && HyperLinkEventMap.ContainsKey((link).Name))
                             {
-                                link.Click += r ?? (r = (sender, args) =>
+                                link.Click += clickHandler ?? (clickHandler = (sender, args) =>
                                                          {
                                                              // The handler is looked up by name at click time, so
                                                              // the map entry must still exist then.
-                                                             HyperLinkEventMap[((Hyperlink) il).Name].Invoke(this, args);
+                                                             HyperLinkEventMap[((Hyperlink) inline).Name].Invoke(this, args);
                                                          });
                             }
                             else
