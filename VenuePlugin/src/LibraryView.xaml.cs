@@ -712,7 +712,7 @@ namespace Welrano.RCPlugin.Venue
             LibraryView.WorkerArgs args = (LibraryView.WorkerArgs)e.Argument;
             // Example: 60 titles at 25 per page gives Ceiling(2.4) = 3 pages, so the queue becomes
             // [2, 3].
-            int numberOfPages = (int)Math.Ceiling((double)(_TitleCount / (double)_ItemsPerRequest));
+            int numberOfPages = (int)Math.Ceiling(_TitleCount / (double)_ItemsPerRequest);
 
 
             //determine which pages need to be requested, and add them to the queue. 
@@ -1540,11 +1540,11 @@ namespace Welrano.RCPlugin.Venue
             // ignores the rental-only setting.
             if (this.ToString().EndsWith("TVLibraryView"))
             {
-                EvbeTecStore.BrowseAPI.getTitlesByNavigationAsync((int)genreID, pageNumber, _ItemsPerRequest, CNDownloadAPI.StreamAPIPurchaseType.any, _categoryUserState);
+                EvbeTecStore.BrowseAPI.getTitlesByNavigationAsync(genreID, pageNumber, _ItemsPerRequest, CNDownloadAPI.StreamAPIPurchaseType.any, _categoryUserState);
             }
             else
             {
-                EvbeTecStore.BrowseAPI.getTitlesByNavigationAsync((int)genreID, pageNumber, _ItemsPerRequest, _showRentalMoviesOnly ? CNDownloadAPI.StreamAPIPurchaseType.rent : CNDownloadAPI.StreamAPIPurchaseType.any, _categoryUserState);
+                EvbeTecStore.BrowseAPI.getTitlesByNavigationAsync(genreID, pageNumber, _ItemsPerRequest, _showRentalMoviesOnly ? CNDownloadAPI.StreamAPIPurchaseType.rent : CNDownloadAPI.StreamAPIPurchaseType.any, _categoryUserState);
             }
 
 
