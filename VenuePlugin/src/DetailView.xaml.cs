@@ -651,7 +651,7 @@ namespace Welrano.RCPlugin.Venue
                 {
                     //  If the response was valid, send it onto the Media Player...
 
-                    if (e.Result != null && e.Result.ResponseCode == 0)
+                    if (e.Result != null && e.Result.ResponseCode == ConditionCode.ok)
                     {
                         EvbeTecStore.Instance.PlayUrl(e.Result.URL, MovieTitle.TitleName);
                     }

@@ -954,7 +954,7 @@ namespace Welrano.RCPlugin.Venue
                 // create one and append it to the bottom of the list
                 CNBrowseAPI.Genre searchResultCategory = new CNBrowseAPI.Genre();
                 searchResultCategory.Name = this.TryFindResource("Store.SearchResultsLabel") as string;
-                searchResultCategory.ID = -1;
+                searchResultCategory.ID = _GenreID_Search;
                 searchResultCategory.ParentId = 0;
                 searchResultCategory.Visible = true;
 
@@ -1134,7 +1134,7 @@ namespace Welrano.RCPlugin.Venue
                     {
                         // A missing result or non-zero response code means no trailer URL, which
                         // is reported as no trailer rather than as an error.
-                        if (e.Result != null && e.Result.ResponseCode == 0)
+                        if (e.Result != null && e.Result.ResponseCode == CNDownloadAPI.ConditionCode.ok)
                         {
                             string titlename = "";
                             MovieItem selectedMovieItem = Carousel.SelectedItem as MovieItem;
