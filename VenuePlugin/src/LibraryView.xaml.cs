@@ -1936,13 +1936,13 @@ namespace Welrano.RCPlugin.Venue
                                         (DispatcherOperationCallback)delegate(object arg)
                                         {
                                             //create new item
-                                            var fi = new MovieItem(_pullTitlesInfo.TitleData[_pullTitlesInfo.CurrentItem]);
+                                            var movieItem = new MovieItem(_pullTitlesInfo.TitleData[_pullTitlesInfo.CurrentItem]);
 
                                             try
                                             {
-                                                Carousel.InsertItem(fi);// the carousel itself should know how many item put into the carousel.
+                                                Carousel.InsertItem(movieItem);// the carousel itself should know how many item put into the carousel.
 
-                                                ThumbnailCacheVenue tCache = new ThumbnailCacheVenue(fi.TitleListing);
+                                                ThumbnailCacheVenue tCache = new ThumbnailCacheVenue(movieItem.TitleListing);
                                                 // Only the first 11 items get thumbnails on insert;
                                                 // the rest are loaded by the thumbnail worker as the
                                                 // user scrolls near them.
@@ -1951,11 +1951,11 @@ namespace Welrano.RCPlugin.Venue
                                                 {
                                                     if (tCache.LocalThumbnailIsReady())
                                                     {
-                                                        tCache.SetThumbnail(fi);
+                                                        tCache.SetThumbnail(movieItem);
                                                     }
                                                     else
                                                     {
-                                                        tCache.SetServerThumbnail(fi);
+                                                        tCache.SetServerThumbnail(movieItem);
                                                     }
                                                 }
 
@@ -1993,8 +1993,8 @@ namespace Welrano.RCPlugin.Venue
                                             {
                                                 if ((Carousel.Children[_pullTitlesInfo.CurrentItem] as MovieItem).TitleListing.TitleName == _LoadingString)
                                                 {
-                                                    var lt = new MovieItem(_pullTitlesInfo.TitleData[_pullTitlesInfo.CurrentItem]);
-                                                    Carousel.ReplaceItem(_pullTitlesInfo.CurrentItem, lt);
+                                                    var movieItem = new MovieItem(_pullTitlesInfo.TitleData[_pullTitlesInfo.CurrentItem]);
+                                                    Carousel.ReplaceItem(_pullTitlesInfo.CurrentItem, movieItem);
 
                                                     // If the item being replaced is the selected one,
                                                     // the action bar is refreshed so its buttons reflect
@@ -2004,7 +2004,7 @@ namespace Welrano.RCPlugin.Venue
                                                         SetActionBarSettings(Carousel.SelectedItem as MovieItem);
                                                     }
 
-                                                    ThumbnailCacheVenue tCache = new ThumbnailCacheVenue(lt.TitleListing);
+                                                    ThumbnailCacheVenue tCache = new ThumbnailCacheVenue(movieItem.TitleListing);
                                                     // Thumbnails load only within 10 items either side
                                                     // of the current position; this matches the window
                                                     // the thumbnail worker keeps.
@@ -2013,11 +2013,11 @@ namespace Welrano.RCPlugin.Venue
                                                     {
                                                         if (tCache.LocalThumbnailIsReady())
                                                         {
-                                                            tCache.SetThumbnail(lt);
+                                                            tCache.SetThumbnail(movieItem);
                                                         }
                                                         else
                                                         {
-                                                            tCache.SetServerThumbnail(lt);
+                                                            tCache.SetServerThumbnail(movieItem);
                                                         }
                                                     }
                                                 }
