@@ -546,18 +546,18 @@ namespace Welrano.RCPlugin.Venue
                 Point currLoc = e.GetPosition(this);
                 // Moving the pointer up scrolls the content down, following a finger drag; the
                 // result is clamped to between 0 and ScrollableHeight.
-                double height = _ScrollViewer.VerticalOffset - currLoc.Y + _previousLoc.Y;
-                if (height > _ScrollViewer.ScrollableHeight)
+                double newOffset = _ScrollViewer.VerticalOffset - currLoc.Y + _previousLoc.Y;
+                if (newOffset > _ScrollViewer.ScrollableHeight)
                 {
-                    height = _ScrollViewer.ScrollableHeight;
+                    newOffset = _ScrollViewer.ScrollableHeight;
                 }
-                if (height < 0)
+                if (newOffset < 0)
                 {
-                    height = 0;
+                    newOffset = 0;
                 }
                 // Scroll the synopsis content area by the total amount the mouse has moved since
                 // last mouse down.
-                _ScrollViewer.ScrollToVerticalOffset(height);
+                _ScrollViewer.ScrollToVerticalOffset(newOffset);
 
                 // Save the current position
                 _previousLoc = currLoc;
