@@ -61,12 +61,12 @@ namespace Welrano.RCPlugin.Venue
                 }
                 else if (values.Length >= 2)
                 {
-                    string tempStr1 = values[0].ToString();
-                    string tempStr2 = System.Convert.ToString(values[1]);
-                    composite = tempStr1;
-                    if (!string.IsNullOrEmpty(tempStr1) && !string.IsNullOrEmpty(tempStr2))
+                    string rating = values[0].ToString();
+                    string description = System.Convert.ToString(values[1]);
+                    composite = rating;
+                    if (!string.IsNullOrEmpty(rating) && !string.IsNullOrEmpty(description))
                     {
-                        composite = string.Format("{0} ({1})", tempStr1, tempStr2);
+                        composite = string.Format("{0} ({1})", rating, description);
                     }
                 }
             }
