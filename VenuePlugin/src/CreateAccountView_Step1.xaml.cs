@@ -65,10 +65,10 @@ namespace Welrano.RCPlugin.Venue
                     {
                         // Allowed range is 1900 up to one less than the current clock year. If the
                         // year is Y, this accepts 1900 through Y-1 and rejects Y.
-                        int i = Convert.ToInt32(birthYear);
+                        int year = Convert.ToInt32(birthYear);
 
                         // check range
-                        if (i >= 1900 && i < DateTime.Now.Year)
+                        if (year >= 1900 && year < DateTime.Now.Year)
                         {
                             return true;
                         }
