@@ -94,8 +94,7 @@ namespace Welrano.RCPlugin.Venue
             // again.
             if (!info.IsAccountCreated)
             {
-                string username = ""; 
-                info.ErrorCode = service.CreateAccount(info.Username, info.Password, "", "", info.Gender, username, info.EmailAddress); 
+                info.ErrorCode = service.CreateAccount(info.Username, info.Password, "", "", info.Gender, "", info.EmailAddress); 
                 // Any non-zero code returns the wizard to the account page so the field that needs
                 // fixing, or the dialog context, is visible.
                 if ((info.ErrorCode != 0) && (SelectedObject != accountPage))

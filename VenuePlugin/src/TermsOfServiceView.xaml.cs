@@ -29,8 +29,7 @@ namespace Welrano.RCPlugin.Venue
 		        {
 			        // Loading over the whole document replaces any existing content.
 			        TextRange textrange = new TextRange(_text.Document.ContentStart, _text.Document.ContentEnd);
-			        string format = DataFormats.Rtf;
-			        textrange.Load(fstream, format);
+			        textrange.Load(fstream, DataFormats.Rtf);
 		        }
 	        }
         }
