@@ -29,7 +29,7 @@ namespace MediaManager
         #endregion Static Field
 
         #region Events / Delegates
-        private static ContentUpdateEventHanlder m_PlayStateChangedEvent;
+        private static ContentUpdateEventHanlder m_ContentUpdateEvent;
         public static event ContentUpdateEventHanlder ContentUpdate
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
@@ -37,12 +37,12 @@ namespace MediaManager
             {
                 // The add and remove accessors are synchronized so handlers can subscribe from
                 // other threads. Raising the event is not synchronized.
-                m_PlayStateChangedEvent = (ContentUpdateEventHanlder)Delegate.Combine(m_PlayStateChangedEvent, value);
+                m_ContentUpdateEvent = (ContentUpdateEventHanlder)Delegate.Combine(m_ContentUpdateEvent, value);
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             remove
             {
-                m_PlayStateChangedEvent = (ContentUpdateEventHanlder)Delegate.Remove(m_PlayStateChangedEvent, value);
+                m_ContentUpdateEvent = (ContentUpdateEventHanlder)Delegate.Remove(m_ContentUpdateEvent, value);
             }
         }
         #endregion Events / Delegates
@@ -1069,10 +1069,10 @@ namespace MediaManager
                     restartDownload = true;
                 }
 
-                if (m_PlayStateChangedEvent != null)
+                if (m_ContentUpdateEvent != null)
                 {
                     // remove old content
-                    m_PlayStateChangedEvent(GetContentById(oldContent.ContentID), EAction.Remove);
+                    m_ContentUpdateEvent(GetContentById(oldContent.ContentID), EAction.Remove);
                 }
 
                 // reload all content
@@ -1080,10 +1080,10 @@ namespace MediaManager
                 // store the pass of the new content
                 InsertPass(GetPassByContentId(newContent.ContentID));
 
-                if (m_PlayStateChangedEvent != null)
+                if (m_ContentUpdateEvent != null)
                 {
                     // add new content
-                    m_PlayStateChangedEvent(GetContentById(newContent.ContentID), EAction.AddOrUpdate);
+                    m_ContentUpdateEvent(GetContentById(newContent.ContentID), EAction.AddOrUpdate);
                 }
 
                 // restart the download
@@ -1193,9 +1193,9 @@ namespace MediaManager
                 // GetPassByContentId may return null here. InsertPass then returns false.
                 InsertPass(GetPassByContentId(content.ContentID));
 
-                if (m_PlayStateChangedEvent != null)
+                if (m_ContentUpdateEvent != null)
                 {
-                    m_PlayStateChangedEvent(GetContentById(content.ContentID), EAction.AddOrUpdate);
+                    m_ContentUpdateEvent(GetContentById(content.ContentID), EAction.AddOrUpdate);
                 }
 
                 return true;
@@ -1537,11 +1537,11 @@ namespace MediaManager
 
                 doc.Save(Content.ContentLocation);
 
-                if (m_PlayStateChangedEvent != null)
+                if (m_ContentUpdateEvent != null)
                 {
                     // Listeners are notified before the reload, so the content they receive is
                     // still the in-memory entry being removed.
-                    m_PlayStateChangedEvent(GetContentById(contentid), EAction.Remove);
+                    m_ContentUpdateEvent(GetContentById(contentid), EAction.Remove);
                 }
 
                 LoadAllContent();
@@ -2275,7 +2275,7 @@ namespace MediaManager
                 return;
             }
 
-            if (m_PlayStateChangedEvent == null)
+            if (m_ContentUpdateEvent == null)
             {
                 return;
             }
@@ -2283,7 +2283,7 @@ namespace MediaManager
             // Raises the event once for each loaded entry.
             foreach (var content in AllContent)
             {
-                m_PlayStateChangedEvent(content, action);
+                m_ContentUpdateEvent(content, action);
             }
         }
 
@@ -2299,7 +2299,7 @@ namespace MediaManager
                 return;
             }
 
-            if (m_PlayStateChangedEvent == null)
+            if (m_ContentUpdateEvent == null)
             {
                 return;
             }
@@ -2308,7 +2308,7 @@ namespace MediaManager
             Content content = GetContentById(contentid);
             if (content != null)
             {
-                m_PlayStateChangedEvent(content, action);
+                m_ContentUpdateEvent(content, action);
             }
         }
     }
