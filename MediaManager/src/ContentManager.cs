@@ -1136,33 +1136,33 @@ namespace MediaManager
 
                 XmlNode node = doc.SelectSingleNode("ContentLib/Content");
                 XmlElement newContent = doc.CreateElement("f" + content.ContentID);
-                XmlElement drmElement = doc.CreateElement("video");
+                XmlElement video = doc.CreateElement("video");
                 XmlElement subnode = doc.CreateElement("filename");
                 subnode.InnerText = content.FileName;
-                drmElement.AppendChild(subnode);
+                video.AppendChild(subnode);
                 subnode = doc.CreateElement("path");
                 // The stored path is MediaLoc plus the file name without its extension, so each
                 // video gets its own folder. The name must contain a '.'.
                 subnode.InnerText = Path.Combine(MediaLoc, content.FileName.Substring(0, content.FileName.LastIndexOf(".")));
-                drmElement.AppendChild(subnode);
+                video.AppendChild(subnode);
                 subnode = doc.CreateElement("id");
                 subnode.InnerText = content.ContentID;
-                drmElement.AppendChild(subnode);
+                video.AppendChild(subnode);
                 subnode = doc.CreateElement("pid");
                 subnode.InnerText = content.PassID.ToString();
-                drmElement.AppendChild(subnode);
+                video.AppendChild(subnode);
                 subnode = doc.CreateElement("bitrate");
                 subnode.InnerText = content.Bitrate.ToString();
-                drmElement.AppendChild(subnode);
+                video.AppendChild(subnode);
                 subnode = doc.CreateElement("device");
                 subnode.InnerText = ((int)content.Device).ToString();
-                drmElement.AppendChild(subnode);
+                video.AppendChild(subnode);
                 subnode = doc.CreateElement("titleid");
                 subnode.InnerText = content.TitleID.ToString();
-                drmElement.AppendChild(subnode);
+                video.AppendChild(subnode);
                 subnode = doc.CreateElement("hasalternate");
                 subnode.InnerText = content.HasAlternate ? "1" : "0";
-                drmElement.AppendChild(subnode);
+                video.AppendChild(subnode);
                 
                 // Same rule as UpdateContent: "dl" is kept only for an unfinished download. DLInfo
                 // must not be null here or the catch below logs it and false is returned.
@@ -1179,9 +1179,9 @@ namespace MediaManager
                     dlnode = doc.CreateElement("actfs");
                     dlnode.InnerText = content.DLInfo.ActualFileSize.ToString();
                     dl.AppendChild(dlnode);
-                    drmElement.AppendChild(dl);
+                    video.AppendChild(dl);
                 }
-                newContent.AppendChild(drmElement);
+                newContent.AppendChild(video);
 
                 node.AppendChild(newContent);
 
