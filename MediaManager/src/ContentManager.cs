@@ -856,7 +856,7 @@ namespace MediaManager
         {
             XmlDocument doc = null;
             Stream stream = null;
-            XmlNode XmlDceNode = null;
+            XmlNode declarationNode = null;
 
             try
             {
@@ -867,8 +867,8 @@ namespace MediaManager
                 }
 
                 doc = new XmlDocument();
-                XmlDceNode = doc.CreateNode(XmlNodeType.XmlDeclaration, "", "");
-                doc.AppendChild(XmlDceNode);
+                declarationNode = doc.CreateNode(XmlNodeType.XmlDeclaration, "", "");
+                doc.AppendChild(declarationNode);
                 XmlElement root = doc.CreateElement("ContentLib");
                 root.SetAttribute("ver", "1.0");
                 XmlElement content = doc.CreateElement("Content");
@@ -899,7 +899,7 @@ namespace MediaManager
         {
             XmlDocument doc = null;
             Stream stream = null;
-            XmlNode XmlDceNode = null;
+            XmlNode declarationNode = null;
 
             try
             {
@@ -909,8 +909,8 @@ namespace MediaManager
                 }
 
                 doc = new XmlDocument();
-                XmlDceNode = doc.CreateNode(XmlNodeType.XmlDeclaration, "", "");
-                doc.AppendChild(XmlDceNode);
+                declarationNode = doc.CreateNode(XmlNodeType.XmlDeclaration, "", "");
+                doc.AppendChild(declarationNode);
                 XmlElement root = doc.CreateElement("PassLib");
                 root.SetAttribute("ver", "1.0");
                 doc.AppendChild(root);
