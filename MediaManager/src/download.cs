@@ -32,7 +32,7 @@ namespace MediaManager
         TARGETFILESIZE_RETRIEVED = 35,
         STARTED = 36,
         STOPPPING = 37,
-        // Names the other parts use; the last four are states of their own.
+        // Alternative names; the last four are states of their own.
         PAUSING = PENDING, Downloaded = COMPLETE, Downloading = DOWNLOADING, Stop = PAUSED,
         DLD_INPROGRESS = DOWNLOADING, DLD_COMPLETE = COMPLETE, DLD_PAUSED = PAUSED, DLD_ENQUEUED = PENDING,
         DLD_DELETED = CANCELLED_BY_USER_REQUEST, DLD_INVALIDSOMETHING = UNKNOWN_STATE, Queued = PENDING, Complete = COMPLETE,
@@ -145,7 +145,7 @@ namespace MediaManager
         /// 同步完成
         /// </summary>
         SyncComplete = 14,
-        // Names the other parts use; from NotOnThisLaptop on they are states of their own.
+        // Alternative names; from NotOnThisLaptop on they are states of their own.
         ES_NOTHING = None, Downloading = PremiumDownloading, DownloadQueued = PremiumDownloadPending,
         DownloadPaused = PremiumDownloadPaused, Complete = PremiumDownloadComplete, DownloadError = PremiumDownloadError,
         PortableDownloadQueued = PortableDownloadPending, PortableComplete = PortableDownloadComplete,
