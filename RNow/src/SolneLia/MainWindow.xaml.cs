@@ -1142,7 +1142,7 @@ namespace SolneLia {
             // A null keyword opens the table of contents. Otherwise the keyword is used as a topic
             // id.
             System.Windows.Forms.HelpNavigator helpMode = HelpIndex == null ? System.Windows.Forms.HelpNavigator.TableOfContents : System.Windows.Forms.HelpNavigator.TopicId;
-            System.Windows.Forms.Help.ShowHelp(ctrl, Application.Current.Properties["HelpFilePath"] as String, helpMode, HelpIndex == null ? null : HelpIndex);
+            System.Windows.Forms.Help.ShowHelp(ctrl, Application.Current.Properties["HelpFilePath"] as String, helpMode, HelpIndex);
             ctrl = null;
         }
 
